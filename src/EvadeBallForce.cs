@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// On each dodge, pushes one random ball toward the player.
+/// </summary>
+public class EvadeBallForce : CharChip
+{
+    [SerializeField] float forceStrenght;
+    Ball[] ballInstances;
+
+    void Start()
+    {
+        _player.Dodge += MoveBallToPlayer;
+
+        // All three branches do the same thing, so the null check does not prevent a null
+        // reference when there is no stage controller.
+        if (AbstractStageController.Instance != null)
+            ballInstances = AbstractStageController.Instance.GetBallInstances();
+        else if (AbstractStageController.Instance != null)
+            ballInstances = AbstractStageController.Instance.GetBallInstances();
+        else
+            ballInstances = AbstractStageController.Instance.GetBallInstances();
+
+        int startMoveDistanceIndex = this.StatNames.IndexOf("force");
+        if (startMoveDistanceIndex >= 0)
+        {
+            // The force stat replaces the serialized strength; the variable name does not match
+            // what it holds.
+            this.forceStrenght = this.StatValues[startMoveDistanceIndex];
+        }
+    }
+
+    [ContextMenu("move")]
+    private void MoveBallToPlayer()
+    {
+        // The int overload of Random.Range excludes the upper bound, so every index is valid; an
+        // empty array still fails.
+        int selectedBall = Random.Range(0, ballInstances.Length);
+        Rigidbody2D rb = ballInstances[selectedBall].GetComponent<Rigidbody2D>();
+        Vector2 direction = transform.position - ballInstances[selectedBall].transform.position;
+
+        rb.AddForce(direction.normalized * forceStrenght, ForceMode2D.Force);
+    }
+}

@@ -1,0 +1,84 @@
+using UnityEngine;
+
+/// <summary>
+/// Increases crit chance if ball didn't touch a wall since last enemy or wall hit.
+/// </summary>
+public class NoWallCritUp : BallChip
+{
+    [Header("Effect Settings"), SerializeField]
+    private int AdditionalCrit = 50;
+
+    [SerializeField]
+    private ParticleSystem particleSystem;
+
+    private int defaultCritChance;
+    /// <summary>
+    /// cMode keeps the bonus from being removed twice, or without having been added.
+    /// </summary>
+    private bool cMode;
+
+    public override void Setup()
+    {
+        defaultCritChance = PlayerBehaviour.Instance.Stats.CritChance.Value;
+        int v = StatNames.IndexOf("chance");
+        if (v >= 0) AdditionalCrit = StatValues[v];
+    }
+
+    public override void ActionBind()
+    {
+        MyBall.LevelElementHit += this.OnLevelElementHit;
+        MyBall.Kicked += OnKicked;
+        MyBall.LeaveDmgMode += OnLeaveDmgMode;
+    }
+
+    public override void ActionUnBind()
+    {
+        MyBall.LevelElementHit -= this.OnLevelElementHit;
+        MyBall.Kicked -= OnKicked;
+        MyBall.LeaveDmgMode -= OnLeaveDmgMode;
+    }
+
+    private void OnKicked()
+    {
+        // Repeated kicks add the bonus again each time, while the removal takes it off only once.
+        HandleCritChance(true);
+    }
+
+    private void OnLeaveDmgMode()
+    {
+        HandleCritChance(false);
+    }
+
+    /// <summary>
+    /// Returns stats crit back to default values.
+    /// </summary>
+    private void OnLevelElementHit(Collision2D collision)
+    {
+        HandleCritChance(false);
+    }
+
+    private void Update()
+    {
+        particleSystem.transform.up = MyBall.RBody.velocity;
+    }
+
+    private void HandleCritChance(bool isActive)
+    {
+        if (isActive)
+        {
+            cMode = true;
+            // Capped at 100, so removal can leave the crit chance lower than before the kick.
+            MyBall.CritChance = Mathf.Min(MyBall.CritChance + AdditionalCrit, 100);
+            particleSystem.Play();
+            return;
+        }
+
+        if (cMode)
+        {
+            cMode = false;
+            MyBall.CritChance -= AdditionalCrit;
+            particleSystem.Stop();
+            particleSystem.Clear();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ScriptableObjectEvent
+{
+    /// <summary>
+    /// Receives the payload of type T each time an event is raised.
+    /// </summary>
+    public interface IGameEventListener<T>
+    {
+        void OnEventRaised(T item);
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Tells whether segments are picked in turn or at random.
+/// </summary>
+public enum SegmentSelectionMode
+{
+    RoundRobin,
+    Random
+}

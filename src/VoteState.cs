@@ -1,0 +1,9 @@
+/// <summary>
+/// Each member is one state of a vote entry.
+/// </summary>
+public enum VoteState
+{
+    Active,
+    Winner,
+    Loser
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// All behaviour comes from BossKillObserver.
+/// </summary>
+public class WallBossKillObserver : BossKillObserver
+{
+
+}
