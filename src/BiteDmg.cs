@@ -60,7 +60,7 @@ public class BiteDmg : MonoBehaviour
         {
             if (col.TryGetComponent(out SporesHealth sporesHealth))
             {
-                sporesHealth.DecreaseHealth(1, critHit: false, knockback: true);
+                sporesHealth.DecreaseHealth(1, isCriticalHit: false, hitEffects: true);
             }
             return;
         }

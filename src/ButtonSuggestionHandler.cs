@@ -1,4 +1,3 @@
-using FlavourBusters.UI.Inventory.Accounterment;
 using UnityEngine;
 
 public class ButtonSuggestionHandler : MonoBehaviour

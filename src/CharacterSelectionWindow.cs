@@ -18,7 +18,7 @@ public class CharacterSelectionWindow : MonoBehaviour
 {
     [SerializeField] private DataboxObject gameSave;
     [SerializeField] private DataboxObject initial;
-    [SerializeField] private PlayerInput playerInput;
+    [SerializeField] private UnityEngine.InputSystem.PlayerInput playerInput;
     [SerializeField] private CharacterSelectionCard characterSelectionCardPrefab;
     [SerializeField] private CharacterSelectionCardVariant characterSelectionCardVariantPrefab;
     [SerializeField] private CharacterSelectionItems characterSelectionItems;

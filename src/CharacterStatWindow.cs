@@ -1,6 +1,4 @@
 using Databox;
-using Objects;
-using Objects.States;
 using UnityEngine;
 using UnityEngine.UI;
 

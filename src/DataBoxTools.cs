@@ -543,7 +543,7 @@ public static class DataBoxTools
         ).Value;
     }
 
-    public static IntType GetCurrentBiotop(DataboxObject runSave)
+    public static IntType GetCurrentBiotop(this DataboxObject runSave)
     {
         return runSave.GetData<IntType>(
             DataTable_KEYS.Game.TableName,

@@ -9,7 +9,7 @@ using UnityEngine.InputSystem;
 public class DeviceManager : MonoBehaviour
 {
     public static DeviceManager instance;
-    [SerializeField] private PlayerInput playerInput;
+    [SerializeField] private UnityEngine.InputSystem.PlayerInput playerInput;
 
     public Action<string> controlSchemaChanged;
     
@@ -44,7 +44,7 @@ public class DeviceManager : MonoBehaviour
         Debug.Log("CurrentControlScheme:" + currentControlScheme);
     }
 
-    public void OnControlsChanged(PlayerInput input)
+    public void OnControlsChanged(UnityEngine.InputSystem.PlayerInput input)
     {
         // The event is raised only when the scheme name changes; a device change within the same
         // scheme is ignored.

@@ -179,7 +179,7 @@ public class Effector : MonoBehaviour
         }
     }
 
-    public void Danger(bool isActive, float time)
+    public void Danger(bool isActive, float time = 0)
     {
         // Unlike Slow, this also tolerates a missing player; the state flag is left unchanged
         // then, so a later call still applies.

@@ -34,7 +34,7 @@ public class FMODAreaBankLoader : MonoBehaviour
         _newAreaID = _runSave.GetCurrentBiotop().Value;
 
         // Returns if loaded level ID is out of range
-        if (_newAreaID < (int)Biotops.Underground || _newAreaID > (int)Biotops.Jungle)
+        if (_newAreaID < (int)GameStates.Biotope.Under || _newAreaID > (int)GameStates.Biotope.Jungle)
         {
             // Out-of-range IDs load nothing, since GetAreaBankName would only return "None".
             Debug.LogError("Bank Area ID is out of Range");
@@ -54,7 +54,7 @@ public class FMODAreaBankLoader : MonoBehaviour
     public void UnloadOldAreaBank()
     {
         // Returns if last loaded loaded level ID is out of range
-        if (_oldAreaID < (int)Biotops.Underground || _oldAreaID > (int)Biotops.Jungle)
+        if (_oldAreaID < (int)GameStates.Biotope.Under || _oldAreaID > (int)GameStates.Biotope.Jungle)
         {
             Debug.LogError("Bank Area ID is out of Range");
             return;
@@ -90,14 +90,14 @@ public class FMODAreaBankLoader : MonoBehaviour
     // Helper function to match level ID to Bank name
     private string GetAreaBankName(int type)
     {
-        // IDs must match the Biotops range checked by the callers; anything else maps to "None".
+        // IDs must match the GameStates.Biotope range checked by the callers; anything else maps to "None".
         string biome = type switch
         {
-            (int)Biotops.Underground => "Area_Underground",
-            (int)Biotops.Water => "Area_Water",
-            (int)Biotops.Lava => "Area_Lava",
-            (int)Biotops.Science => "Area_Science",
-            (int)Biotops.Jungle => "Area_Jungle",
+            (int)GameStates.Biotope.Under => "Area_Underground",
+            (int)GameStates.Biotope.Water => "Area_Water",
+            (int)GameStates.Biotope.Lava => "Area_Lava",
+            (int)GameStates.Biotope.Science => "Area_Science",
+            (int)GameStates.Biotope.Jungle => "Area_Jungle",
             _ => "None",
         };
         return biome;

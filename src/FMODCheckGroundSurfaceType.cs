@@ -140,11 +140,11 @@ public class FMODCheckGroundSurfaceType : MonoBehaviour
         // Science uses 6 (Metal); every other biome, including unknown ones, uses 8 (Tiles).
         float biome = type switch
         {
-            (int)Biotops.Underground => 8f,
-            (int)Biotops.Water => 8f,
-            (int)Biotops.Lava => 8f,
-            (int)Biotops.Science => 6f,
-            (int)Biotops.Jungle => 8f,
+            (int)GameStates.Biotope.Under => 8f,
+            (int)GameStates.Biotope.Water => 8f,
+            (int)GameStates.Biotope.Lava => 8f,
+            (int)GameStates.Biotope.Science => 6f,
+            (int)GameStates.Biotope.Jungle => 8f,
             _ => 8f,
         };
         return biome;

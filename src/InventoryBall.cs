@@ -43,7 +43,7 @@ public class InventoryBall : InventoryAbstractItem
     {
         foreach (string chipId in InventoryController.instance.GetBallChipIds(ID))
         {
-            InventoryController.instance.RemoveStats(chipId, ItemEnum.CHIP);
+            InventoryController.instance.RemoveStats(chipId, ItemEnum.BallChip);
         }
 
         List<InventoryBallChip> slots = InventoryController.instance.InitBallChipsForBall(ID);

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class LaserLurk : SlopeWalk
 {
-    [SerializeField] private LaserDoubleSprite laser;
+    [SerializeField] private LaserDoubleSpriteInverse laser;
     [Header("Laser")]
     [SerializeField] private float shootCooldown = 5f;
     private bool isCooldown = true;

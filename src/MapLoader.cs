@@ -73,7 +73,7 @@ public class MapLoader : MonoBehaviour
 			LoadMap();
 		}
 	}
-	public void SetNextPlayStage(FlowNodeType.FlowNodeTypeEnum stageType, int xPos)
+	public void SetNextPlayStage(FlowNodeType.FlowNodeTypeEnum stageType, int xPos = 0)
 	{
 		if (!levelData.databaseLoaded)
 		{

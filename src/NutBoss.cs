@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Boss;
-using Boss.BossScripts;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using FMOD;
 using FMODUnity;
-using ImprovedTimers;
 using Overtime.FSM;
 using UnityEngine;
 using UnityEngine.InputSystem;

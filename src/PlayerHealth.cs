@@ -184,6 +184,11 @@ public class PlayerHealth : Health
         DecreaseHealth(value, Vector3.zero, 0, hitEffects, true);
     }
 
+    public override void DecreaseHealth(int value, bool isCriticalHit, bool hitEffects)
+    {
+        DecreaseHealth(value, Vector3.zero, 0, hitEffects, true);
+    }
+
     public override void Die()
     {
         RuntimeManager.PlayOneShot(_playerDeathSound);

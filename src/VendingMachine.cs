@@ -76,7 +76,7 @@ public class VendingMachine : MonoBehaviour
         _isMergable = isMergable;
 
         spriteRenderer.sprite = _itemSprite;
-        // rarity indexes rarityColors.colors, so it must lie inside that array; Main items
+        // rarity indexes rarityColors.colors, so it must lie inside that array; ball items
         // override this tint with white below.
         spriteRenderer.color = rarityColors.colors[rarity];
 
@@ -92,13 +92,13 @@ public class VendingMachine : MonoBehaviour
 
         switch (itemEnum)
         {
-            case ItemEnum.Main:
+            case ItemEnum.Ball:
                 spriteRenderer.color = Color.white;
                 chipBack.gameObject.SetActive(false);
                 ballChipBack.gameObject.SetActive(false);
                 SetItemScale(1f);
                 break;
-            case ItemEnum.Ball:
+            case ItemEnum.BallChip:
                 chipBack.gameObject.SetActive(false);
                 ballChipBack.gameObject.SetActive(true);
                 SetItemScale(0.75f);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Databox;
-using Objects;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

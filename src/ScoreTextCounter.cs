@@ -1,0 +1,21 @@
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+
+/// <summary>
+/// Score display of the training room.
+/// </summary>
+public class ScoreTextCounter : MonoBehaviour
+{
+    [SerializeField] private TMP_Text scoreText;
+
+    public void SetScore(int score, bool animate)
+    {
+        scoreText.text = score.ToString();
+        if (animate)
+        {
+            scoreText.transform.DOKill(true);
+            scoreText.transform.DOPunchScale(Vector3.one * 0.2f, 0.2f);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ScriptableObjectEvent
+{
+    /// <summary>
+    /// Empty payload of events that carry no data.
+    /// </summary>
+    [System.Serializable]
+    public struct Void { }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Slime minion: crawls along surfaces once it has landed.
+/// </summary>
+public class Slime : SlopeWalk
+{
+}
