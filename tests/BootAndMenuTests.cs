@@ -188,4 +188,28 @@ public class BootAndMenuTests : GameTest
         EngineHost.Run(1.2f);
         Assert.Equal("HomeBase", EngineHost.ActiveScene);
     }
+
+    [Fact]
+    public void SteamCloudChangeAfterResumeReloadsMainScreen()
+    {
+        SteamManager.SetInitializedForTests(true);
+        Steamworks.SteamRemoteStorage.LocalFileChangeCount = 1;
+        try
+        {
+            var cloud = Add<SteamCloudLoad>();
+            EngineHost.Frame();
+            EngineHost.Run(1.1f);
+            Assert.DoesNotContain("MainScreen", EngineHost.LoadedScenes);
+
+            // A tick more than a minute after the last one, as after the process was suspended.
+            Set(cloud, ("timeStamp", System.DateTime.Now.AddMinutes(-2)));
+            EngineHost.Run(1.1f);
+            Assert.Equal("MainScreen", EngineHost.ActiveScene);
+        }
+        finally
+        {
+            SteamManager.SetInitializedForTests(false);
+            Steamworks.SteamRemoteStorage.LocalFileChangeCount = 0;
+        }
+    }
 }
