@@ -66,7 +66,7 @@ public class BreakableTile : Health
     /// </summary>
     public override void DecreaseHealth(int value, bool hitEffects = true)
     {
-        DecreaseHealth(value, false, true);
+        DecreaseHealth(value, false, false);
     }
     public override void DecreaseHealth(int value, Vector3 direction, float power, bool hitEffects = true)
     {        

@@ -33,15 +33,15 @@ public static class DataBoxTools
         return type;
     }
 
+    private static int idCount;
+
     /// <summary>
-    /// Builds an entry key from the local clock, for example "date time 123", with millisecond
-    /// resolution only.
+    /// Builds an entry key from the local clock and a running count, for example "date time 123 4",
+    /// so keys made within the same millisecond still differ.
     /// </summary>
     public static string GenerateId()
     {
-        // Two calls within the same millisecond return the same string, so entries registered that
-        // quickly get the same key.
-        return DateTime.Now.ToString() + " " + DateTime.Now.Millisecond.ToString();
+        return DateTime.Now.ToString() + " " + DateTime.Now.Millisecond.ToString() + " " + idCount++;
     }
 
     /// <summary>

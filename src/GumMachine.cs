@@ -170,11 +170,12 @@ public class GumMachine : MonoBehaviour
         // item's type.
         ItemEnum type = ItemEnum.NONE;
 
-        // Spawns up to amount capsules from the front of allItems; the list shrinks only after the
-        // loop, so entries are read by position.
-        for (int i = 0; i < amount && i < allItems.Count; i++)
+        // Spawns up to amount capsules from the front of allItems, taking each entry out as it
+        // spawns so the price never counts a spawned item twice.
+        for (int i = 0; i < amount && allItems.Count > 0; i++)
         {
-            string entry = allItems[i];
+            string entry = allItems[0];
+            allItems.RemoveAt(0);
             
             // check type of item to get sprite
             Debug.Log("Try to create capsule for <color=yellow>" + entry + "!</color>");
@@ -222,14 +223,6 @@ public class GumMachine : MonoBehaviour
             spawnedItems.Add(entry);
             
             yield return new WaitForSeconds(spawnDelay);
-        }
-        // Remove spawned Items from list so items wont spawn twice
-        foreach (string entry in spawnedItems)
-        {
-            if (allItems.Contains(entry))
-            {
-                allItems.Remove(entry);
-            }
         }
     }
 

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Flies along its transform.right once fired. Damage is done by the other scripts on the
-/// projectile prefab.
+/// Flies along its transform.right once fired, or against it when flipped: the callers point right
+/// back at their source (the cannon, the player) and flip the sprite. Damage is done by the other
+/// scripts on the projectile prefab.
 /// </summary>
 public class Projectile : MonoBehaviour
 {
@@ -11,9 +12,11 @@ public class Projectile : MonoBehaviour
     [SerializeField] private SpriteRenderer spriteRenderer;
 
     private bool fired;
+    private float direction = 1f;
 
     public void FlipXSprite(bool flip)
     {
+        direction = flip ? -1f : 1f;
         if (spriteRenderer != null)
         {
             spriteRenderer.flipX = flip;
@@ -30,7 +33,7 @@ public class Projectile : MonoBehaviour
     {
         if (fired)
         {
-            transform.position += transform.right * speed * Time.deltaTime;
+            transform.position += transform.right * (direction * speed * Time.deltaTime);
         }
     }
 }

@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// Score display of the training room.
+/// Score display of the training room. The room hides it at start; setting a score shows it.
 /// </summary>
 public class ScoreTextCounter : MonoBehaviour
 {
@@ -11,6 +11,7 @@ public class ScoreTextCounter : MonoBehaviour
 
     public void SetScore(int score, bool animate)
     {
+        gameObject.SetActive(true);
         scoreText.text = score.ToString();
         if (animate)
         {

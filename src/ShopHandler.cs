@@ -429,6 +429,11 @@ public class ShopHandler : MonoBehaviour
                     {
                         return;
                     }
+                    // The chips copied onto the unsold ball go with it.
+                    foreach (string chipId in runSave.GetData<StringListType>(table, item.Key, DataTable_KEYS.Balls.Ball._BallChip).Value)
+                    {
+                        runSave.RemoveEntry(DataTable_KEYS.BallChips.TableName, chipId);
+                    }
                     break;
                 case ItemEnum.BallChip :
                     table = DataTable_KEYS.BallChips.TableName;

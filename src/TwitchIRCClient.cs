@@ -11,8 +11,9 @@ using UnityEngine;
 /// </summary>
 public class TwitchIRCClient
 {
-    private string ircServer = "irc.chat.twitch.tv";
-    private int ircPort = 6667;
+    // TWITCH_IRC_HOST / TWITCH_IRC_PORT point the client at another server (tests use a local one).
+    private string ircServer = Environment.GetEnvironmentVariable("TWITCH_IRC_HOST") ?? "irc.chat.twitch.tv";
+    private int ircPort = int.TryParse(Environment.GetEnvironmentVariable("TWITCH_IRC_PORT"), out int port) ? port : 6667;
     private TcpClient tcpClient;
     private StreamReader inputStream;
     private StreamWriter outputStream;

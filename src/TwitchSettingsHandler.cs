@@ -85,8 +85,9 @@ public class TwitchSettingsHandler : MonoBehaviour
 		// back on, blocking repeat requests.
 		if (!(channelInputfield.text == string.Empty))
 		{
-			TwitchManager.Instance.ActivateStandby(channelInputfield.text, OnSuccess, OnFailure);
+			// Disabled before the request, since a refused connection can report failure at once.
 			activateButton.enabled = false;
+			TwitchManager.Instance.ActivateStandby(channelInputfield.text, OnSuccess, OnFailure);
 		}
 	}
 

@@ -3,9 +3,9 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Wall boss: stacks its wall layers (bottom, mid, top) behind their doors and runs their attack
-/// loops. When a layer dies, the others enter their next phase and the layers above it move down
-/// one row. The boss dies with its last layer.
+/// Wall boss: stacks its wall layers in the top rows (bottom, mid, top) behind their doors and runs
+/// their attack loops. When a layer dies, the others enter their next phase and the layers above it
+/// move down one row. The boss dies with its last layer.
 /// </summary>
 public class WallBossManager : MonoBehaviour
 {
@@ -27,13 +27,17 @@ public class WallBossManager : MonoBehaviour
 
     private int cancelledLoops;
 
+    // Canon and fan layers log an error in the bottom row, so the layers fill the top rows and the
+    // survivors move down only as far as the lowest of them.
+    private int FirstRow => layerHolders.Length - layers.Length;
+
     private void Start()
     {
         for (int i = 0; i < layers.Length; i++)
         {
             layers[i].wallBossManager = this;
             layers[i].id = i;
-            layers[i].BindLayer((WALL_LAYERS)i, layerHolders[i], doors[i]);
+            layers[i].BindLayer((WALL_LAYERS)(i + FirstRow), layerHolders[i + FirstRow], doors[i + FirstRow]);
             layers[i].layerDied += HandleLayerDied;
             layers[i].loopCancled += HandleLoopCancelled;
             layers[i].InitStartLoop();
@@ -75,7 +79,7 @@ public class WallBossManager : MonoBehaviour
         }
         for (int i = 0; i < alive.Length; i++)
         {
-            alive[i].SwitchLayer((WALL_LAYERS)i, layerHolders[i], doors[i]);
+            alive[i].SwitchLayer((WALL_LAYERS)(i + FirstRow), layerHolders[i + FirstRow], doors[i + FirstRow]);
             alive[i].StartLoop(restartLoopDelay * (i + 1));
         }
         soundController.StopGearSound();

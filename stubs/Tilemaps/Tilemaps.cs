@@ -38,7 +38,8 @@ namespace UnityEngine.Tilemaps
 
         public void SetTile(Vector3Int position, TileBase tile)
         {
-            if (tile == null) { tiles.Remove(position); return; }
+            // Clearing a cell also destroys the GameObject its tile instantiated there.
+            if (tile == null) { tiles.Remove(position); if (instantiatedObjects.Remove(position, out var go)) Object.Destroy(go); return; }
             tiles[position] = tile;
             if (m_Bounds.size == Vector3Int.zero) m_Bounds = new BoundsInt(position, new Vector3Int(1, 1, 1));
             else m_Bounds = Encapsulate(m_Bounds, position);

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -39,6 +40,20 @@ namespace UnityEngine
         static double s_FixedAccumulator;
         const double Eps = 1e-6;
 
+        // Unity's UnitySynchronizationContext: an await begun on the main thread (in a frame) resumes there in a later frame.
+        internal sealed class MainThreadContext : SynchronizationContext
+        {
+            readonly System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback call, object state)> m_Queue = new();
+            public override void Post(SendOrPostCallback d, object state) => m_Queue.Enqueue((d, state));
+            internal void Run()
+            {
+                for (int n = m_Queue.Count; n > 0 && m_Queue.TryDequeue(out var w); n--)
+                    try { w.call(w.state); } catch (Exception e) { Fail(e); }
+            }
+            internal void Clear() => m_Queue.Clear();
+        }
+        internal static readonly MainThreadContext s_MainThread = new();
+
         public static bool SwallowExceptions { get; set; }
         public static List<string> LoadedScenes { get; } = new();
         public static string ActiveScene { get; private set; } = "";
@@ -67,6 +82,8 @@ namespace UnityEngine
             if (s_InFrame) throw new InvalidOperationException("EngineHost.Frame() called inside a frame");
             s_InFrame = true;
             s_Dispatch++;
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(s_MainThread);
             try
             {
                 ProcessLoads();
@@ -95,13 +112,14 @@ namespace UnityEngine
                 Each(m => m.Update);
                 RunCoroutines(false);
                 RunInvokes();
+                s_MainThread.Run();
                 Each(m => m.LateUpdate);
                 DG.Tweening.DOTween.ManualUpdate(Time.deltaTime, Time.unscaledDeltaTime);
                 RunCoroutines(true);
                 FlushDestroys();
                 ProcessLoads();
             }
-            finally { s_InFrame = false; s_Dispatch--; s_Epoch++; }
+            finally { s_InFrame = false; s_Dispatch--; s_Epoch++; SynchronizationContext.SetSynchronizationContext(context); }
         }
 
         static void Each(Func<Messages, MethodInfo> pick)
@@ -284,6 +302,7 @@ namespace UnityEngine
                 var tree = new List<GameObject>();
                 void Collect(GameObject g) { tree.Add(g); foreach (var ch in g.transform.m_Children.ToArray()) Collect(ch.gameObject); }
                 Collect(go);
+                Physics2D.EndContacts(tree.SelectMany(g => g.m_Components.OfType<Collider2D>()).ToList());
                 var scripts = tree.SelectMany(g => g.m_Components.OfType<MonoBehaviour>()).ToList();
                 foreach (var m in scripts) { Sleep(m); StopCoroutines(m); }
                 foreach (var m in scripts) if (m.m_Awoken && !m.m_Dying) { m.m_Dying = true; Call(m, m.Msgs.OnDestroy); }
@@ -293,6 +312,7 @@ namespace UnityEngine
             else if (obj is Component c)
             {
                 if (c is Transform) return;
+                if (c is Collider2D col) Physics2D.EndContacts(new[] { col });
                 if (c is MonoBehaviour m)
                 {
                     Sleep(m);
@@ -388,6 +408,7 @@ namespace UnityEngine
             foreach (var l in new IList[] { s_Objects, s_Behaviours, s_Coroutines, s_Invokes, s_PendingAwake, s_Destroys, s_Loads, LoadedScenes, Debug.Messages }) l.Clear();
             s_Scenes.Clear();
             s_Resources.Clear();
+            s_MainThread.Clear();
             ActiveScene = "";
             s_FixedAccumulator = 0;
             Time.Reset();

@@ -48,8 +48,11 @@ namespace UnityEngine
         static void Add(string kind, object message)
         {
             var text = $"{kind}: {message ?? "Null"}";
-            if (Messages.Count >= 1000) Messages.RemoveRange(0, 100);
-            Messages.Add(text);
+            lock (Messages) // Unity's Debug.Log may be called from any thread
+            {
+                if (Messages.Count >= 1000) Messages.RemoveRange(0, 100);
+                Messages.Add(text);
+            }
             if (kind == "Exception" || (s_Print && kind != "Log")) Console.Error.WriteLine(text);
             else if (s_Print) Console.WriteLine(text);
         }

@@ -114,6 +114,21 @@ namespace UnityEngine
             return true;
         }
 
+        // Unity's callbacksOnDisable: when colliders are destroyed their contacts end at once, while the objects
+        // still exist, and the colliders that stay get their exit message.
+        internal static void EndContacts(ICollection<Collider2D> gone)
+        {
+            foreach (var kv in new List<KeyValuePair<(Collider2D a, Collider2D b), bool>>(_pairs))
+            {
+                bool a = gone.Contains(kv.Key.a), b = gone.Contains(kv.Key.b);
+                if (!a && !b) continue;
+                _pairs.Remove(kv.Key);
+                string msg = kv.Value ? "OnTriggerExit2D" : "OnCollisionExit2D";
+                if (!a) SendTo(kv.Key.a, msg, kv.Value ? kv.Key.b : new Collision2D(kv.Key.a, kv.Key.b, false));
+                if (!b) SendTo(kv.Key.b, msg, kv.Value ? kv.Key.a : new Collision2D(kv.Key.b, kv.Key.a, false));
+            }
+        }
+
         static void Send(Collider2D a, Collider2D b, bool trigger, string phase)
         {
             if (trigger) { SendTo(a, "OnTrigger" + phase + "2D", b); SendTo(b, "OnTrigger" + phase + "2D", a); }
