@@ -63,6 +63,16 @@ static class Program
         Console.WriteLine("Continue shown: " + continueButton.activeSelf);
         Console.WriteLine("Gum coins: " + DataBoxTools.GetGumCoins(gameSave).Value);
 
+        Console.WriteLine("Settings: master volume slider to 0.5");
+        var slider = new GameObject("MasterVolume").AddComponent<UnityEngine.UI.Slider>();
+        var volume = slider.gameObject.AddComponent<SettingsVolume>();
+        EngineHost.SetField(volume, "VCAPath", "vca:/Master");
+        EngineHost.SetField(volume, "slider", slider);
+        slider.onValueChanged.AddListener(volume.SetVolume);
+        EngineHost.Frame();
+        slider.value = 0.5f;
+        Console.WriteLine("FMOD VCA vca:/Master: " + FMODUnity.RuntimeManager.VcaVolumes["vca:/Master"]);
+
         Console.WriteLine("Pressing New Game");
         menuObject.NewGame();
         EngineHost.Run(1.5f);
