@@ -42,8 +42,10 @@ public abstract class KickAbility : PlayerAbility
 
     private void Start()
     {
-        // Start value only; SetOverCharge replaces it with MaxEnergy or twice MaxEnergy.
-        _maxPower = 2;
+        // Start value only; SetOverCharge replaces it with MaxEnergy or twice MaxEnergy. An
+        // OverCharge chip added before the player became active keeps its value.
+        if (!overCharge)
+            _maxPower = 2;
         _powerLoadingSpeed = _playerBehaviour.Stats.PowerLoadingSpeed.Value;
         SetAbilityMultiplier();
     }

@@ -10,7 +10,8 @@ public class OverCharge : CharChip
     {
         base.Init(player, statNames, statValues);
 
-        var kickAttack = (_player.transform).GetComponentInChildren<KickAttack>();
+        // The stage adds chips while the player is still inactive, so inactive children are searched.
+        var kickAttack = (_player.transform).GetComponentInChildren<KickAttack>(true);
         if (kickAttack)
         {
             kickAttack.SetOverCharge(true);

@@ -8,7 +8,7 @@ public class BallChipTests : BallTest
     T Chipped<T>(out Ball ball, string stats, params (string, object)[] fields) where T : BallChip
     {
         ball = B();
-        EngineHost.Frame();
+        Frames();
         return Chip<T>(ball, stats, fields);
     }
 
@@ -18,18 +18,17 @@ public class BallChipTests : BallTest
         var enemy = E(3, 3);
         Chipped<AimEffect>(out var ball, "effect=100 count=10");
         ball.Kick(V(12));
-        EngineHost.Run(0.6f);
+        Run(0.6f);
         Assert.Equal(8, Hp(enemy));
     }
 
     [Fact]
     public void BounceOffHitEffectSendsTheBallOnToTheNextEnemy()
     {
-        var first = E(2);
-        var second = E(2, 4);
+        var (first, second) = (E(2), E(2, 4));
         Chipped<BounceOffHitEffect>(out var ball, "count=1");
         ball.Kick(V(12));
-        EngineHost.Run(0.8f);
+        Run(0.8f);
         Assert.Equal((8, 8), (Hp(first), Hp(second)));
     }
 
@@ -40,7 +39,7 @@ public class BallChipTests : BallTest
         Wall(4, 0, 1, 6);
         Chipped<BounceOffWallEffect>(out var ball, "");
         ball.Kick(V(12));
-        EngineHost.Run(0.4f);
+        Run(0.4f);
         Assert.Equal(-10.8f, ball.RBody.velocity.x, 3); // 90 % of the speed
     }
 
@@ -50,18 +49,17 @@ public class BallChipTests : BallTest
         var enemy = E(20);
         Chipped<ChargeEffect>(out var ball, "damage=1 count=3");
         ball.Kick(V(12));
-        EngineHost.Run(1.8f);
+        Run(1.8f);
         Assert.Equal(5, Hp(enemy)); // 2 + 3 charged
     }
 
     [Fact]
     public void ComboDamageGrowsWithEachNewEnemy()
     {
-        var first = E(2);
-        var second = E(4);
+        var (first, second) = (E(2), E(4));
         Chipped<ComboDamage>(out var ball, "damage=3");
         ball.Kick(V(12));
-        EngineHost.Run(0.6f);
+        Run(0.6f);
         Assert.Equal((8, 5), (Hp(first), Hp(second)));
     }
 
@@ -70,10 +68,10 @@ public class BallChipTests : BallTest
     {
         Wall(4, 0, 1, 6);
         var enemy = E(2.5f, 1.5f);
-        var bomb = Mk<ExplosionDamage>("Bomb", null, ("radius", 2f), ("targetMask", (LayerMask)~0));
+        var bomb = Put<ExplosionDamage>(new GameObject("Bomb"), null, ("radius", 2f));
         Chipped<DelayedBomb>(out var ball, "damage=3", ("explosionDmg", bomb));
         ball.Kick(V(12));
-        EngineHost.Run(0.8f);
+        Run(0.8f);
         Assert.Equal(7, Hp(enemy));
     }
 
@@ -83,7 +81,7 @@ public class BallChipTests : BallTest
         var enemy = E(2);
         Chipped<Assets.Scripts.Ball.Logic.DmgOverTimeHitEffect>(out var ball, "dot=1", ("tickRate", 0.5f), ("ticksPerHit", 3));
         ball.Kick(V(12));
-        EngineHost.Run(2f);
+        Run(2f);
         Assert.Equal(5, Hp(enemy)); // 2 on the hit, then 3 ticks of 1
     }
 
@@ -93,20 +91,19 @@ public class BallChipTests : BallTest
         var enemy = E(2);
         Chipped<EnemyMarkerDoubleDmg>(out var ball, "chance=100");
         ball.Kick(V(12));
-        EngineHost.Run(0.5f);
+        Run(0.5f);
         Assert.Equal((8, 2f), (Hp(enemy), enemy.dmgMultiply));
-        EngineHost.Run(3f);
+        Run(3f);
         Assert.Equal(1f, enemy.dmgMultiply);
     }
 
     [Fact]
     public void ExplosionHitEffectHurtsEveryEnemyAround()
     {
-        var first = E(3);
-        var second = E(3, -1.5f);
+        var (first, second) = (E(3), E(3, -1.5f));
         Chipped<ExplosionHitEffect>(out var ball, "damage=3");
         ball.Kick(V(12));
-        EngineHost.Run(0.5f);
+        Run(0.5f);
         Assert.Equal((5, 7), (Hp(first), Hp(second)));
     }
 
@@ -128,7 +125,7 @@ public class BallChipTests : BallTest
         var enemy = E(0, -3);
         Chipped<GroundPoundChip>(out var ball, "damage=4");
         ball.Kick(V(0, 12));
-        EngineHost.Run(1.3f);
+        Run(1.3f);
         Assert.Equal(4, Hp(enemy)); // 2 + 4
     }
 
@@ -138,18 +135,18 @@ public class BallChipTests : BallTest
         var player = Player(V(-3));
         var enemy = E(2);
         var ball = B();
-        EngineHost.Frame();
+        Frames();
         var prefab = new GameObject("Hadoken");
         prefab.AddComponent<SpriteRenderer>();
-        Chip(ball, "", Fill(On<Hadoken>(prefab, ("timerLength", 1f)), ball));
-        var move = EngineHost.GetField<PlayerInputAsset>(player.Input, "_playerInputAsset").Player.Move;
+        Chip(ball, "", Put<Hadoken>(prefab, ball, ("timerLength", 1f)));
+        var move = F<PlayerInputAsset>(player.Input, "_playerInputAsset").Player.Move;
         foreach (var direction in new[] { V(0, -1), V(0.7f, -0.5f), V(1) })
         {
             move.SetValue(direction);
-            EngineHost.Frame();
+            Frames();
         }
         ball.Kick(V(12));
-        EngineHost.Run(0.8f);
+        Run(0.8f);
         Assert.Equal((6, 0), (Hp(enemy), ball.CritChance));
     }
 
@@ -159,7 +156,7 @@ public class BallChipTests : BallTest
         var enemy = E(2, 0, 50);
         Chipped<InstantKill>(out var ball, "chance=100");
         ball.Kick(V(12));
-        EngineHost.Run(0.5f);
+        Run(0.5f);
         Assert.True(enemy == null);
     }
 
@@ -171,7 +168,7 @@ public class BallChipTests : BallTest
         Chipped<NoWallCritUp>(out var ball, "chance=100");
         ball.Kick(V(12));
         Assert.Equal(100, ball.CritChance);
-        EngineHost.Run(0.5f);
+        Run(0.5f);
         Assert.Equal(6, Hp(enemy));
         ball.StopBall(Vector2.zero);
         Assert.Equal(0, ball.CritChance);
@@ -184,7 +181,7 @@ public class BallChipTests : BallTest
         E(4);
         Chipped<PreciseHealthEffect>(out var ball, "chance=100");
         ball.Kick(V(12));
-        EngineHost.Run(0.5f);
+        Run(0.5f);
         Assert.Single(Object.FindObjectsOfType<HealthDropItem>());
     }
 
@@ -193,11 +190,11 @@ public class BallChipTests : BallTest
     {
         Chipped<RandomBoost>(out var ball, "damage=3 amount=20");
         ball.Kick(V(10));
-        EngineHost.Run(0.55f);
+        Run(0.55f);
         Assert.Equal(12f, ball.RBody.velocity.magnitude, 3);
         var at = (Vector2)ball.transform.position + ball.RBody.velocity.normalized * 2;
         var enemy = E(at.x, at.y);
-        EngineHost.Run(0.3f);
+        Run(0.3f);
         Assert.Equal(5, Hp(enemy)); // 2 + 3
     }
 
@@ -206,7 +203,7 @@ public class BallChipTests : BallTest
     {
         var ball = B();
         Chip<ReduceDMGVelocity>(ball, "amount=2000");
-        EngineHost.Frame();
+        Frames();
         Assert.Equal(20f, ball.SqrDamageActivation, 3); // 5 x 5 less 20 %
         ball.Kick(V(4.6f));
         Assert.True(ball._dmgMode);
@@ -217,9 +214,8 @@ public class BallChipTests : BallTest
     {
         Player(V(-3));
         Chipped<RubberBand>(out var ball, "effect=100", ("maxDistance", 3f));
-        ball.transform.position = new Vector3(3, 0);
-        ball.RBody.gravityScale = 1;
-        EngineHost.Frames(3);
+        (ball.transform.position, ball.RBody.gravityScale) = (new Vector3(3, 0), 1);
+        Frames(3);
         Assert.True(ball.RBody.velocity.x < 0);
     }
 
@@ -228,18 +224,17 @@ public class BallChipTests : BallTest
     {
         Player(V(-3));
         var enemy = E(1.5f);
-        var gun = Mk<ShotgunDmg>("Gun", null, ("damageTag", "Enemy"));
+        var gun = new GameObject("Gun");
         gun.transform.position = new Vector3(1, 0);
-        var box = gun.gameObject.AddComponent<BoxCollider2D>();
-        box.size = V(2, 2);
-        box.isTrigger = true;
-        gun.gameObject.AddComponent<ParticleSystem>();
-        var shotgun = Chipped<Shotgun>(out var ball, "damage=7", ("shotgunDmg", Fill(gun, null)));
-        var spark = EngineHost.GetField<GameObject>(shotgun, "sparkObject");
+        var box = gun.AddComponent<BoxCollider2D>();
+        (box.size, box.isTrigger) = (V(2, 2), true);
+        gun.AddComponent<ParticleSystem>();
+        var shotgun = Chipped<Shotgun>(out var ball, "damage=7", ("shotgunDmg", Put<ShotgunDmg>(gun, null, ("damageTag", "Enemy"))));
+        var spark = F<GameObject>(shotgun, "sparkObject");
         for (int i = 0; i < 3; i++)
         {
             ball.Kick(Vector2.zero);
-            EngineHost.Frame();
+            Frames();
             Assert.True(i != 1 || spark.activeSelf); // sparks before the shot
         }
         Assert.Equal((3, false), (Hp(enemy), spark.activeSelf));
@@ -251,7 +246,7 @@ public class BallChipTests : BallTest
         Wall(4, 0, 1, 6);
         Chipped<WallAvoid>(out var ball, "effect=100", ("wallLayer", (LayerMask)(1 << WallLayer)));
         ball.Kick(V(12, 1));
-        EngineHost.Run(0.5f);
+        Run(0.5f);
         Assert.True(ball.transform.position.x < 3.25f);
         Assert.Equal(11.4f, ball.RBody.velocity.y, 1); // along the wall at 95 % of the speed
     }
@@ -262,10 +257,10 @@ public class BallChipTests : BallTest
         Wall(4, 0, 1, 6);
         Chipped<WallScaleUp>(out var ball, "effect=25 count=3");
         ball.Kick(V(12));
-        EngineHost.Run(1f);
+        Run(1f);
         Assert.Equal(1.25f, ball.transform.localScale.x, 3);
         ball.StopBall(Vector2.zero);
-        EngineHost.Run(0.6f);
+        Run(0.6f);
         Assert.Equal(1f, ball.transform.localScale.x, 3);
     }
 
@@ -277,7 +272,7 @@ public class BallChipTests : BallTest
         ball.Kick(V(12));
         ball.StopBall(Vector2.zero);
         ball.Kick(V(12));
-        EngineHost.Run(0.4f);
+        Run(0.4f);
         Assert.Equal(14.4f, ball.RBody.velocity.x, 3);
     }
 }
