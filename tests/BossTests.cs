@@ -266,7 +266,7 @@ public class BossTests : EnemyTest
         N(4, i => Mk<BossDeathRemains>("Remain", shellPool));
         var nut = On<NutBoss>(go, ("_shells", shells.Select(s => s.transform).ToArray()), ("_shellDMGColliders", N(4, i => (Collider2D)Mk<BoxCollider2D>())),
             ("_core", core.transform), ("_eye", Mk<SpriteRenderer>("Eye").transform), ("_shellAnimator", shells.Select(s => s.GetComponentInChildren<Animator>()).ToArray()),
-            ("_shellParticles", N(4, i => Mk<ParticleSystem>())), ("_coreConnectorPivots", N(4, i => new GameObject().transform)),
+            ("_coreConnectorPivots", N(4, i => new GameObject().transform)),
             ("_shellConnectors", N(4, i => new GameObject().transform)), ("_rayController", rays.transform), ("_deathRemainsCorePool", corePool),
             ("_deathRemainsShellPool", shellPool), ("_levelElementsLayer", Walls), ("_skipIntro", true), ("_waitTillP1Start", 0.2f), ("_attacksTillOpen", 1),
             ("_moveToPlayerDuration", 0.3f), ("_waitAtWallsDuration", 0.2f), ("_moveBackDuration", 0.2f), ("_waitTillNextDash", 0.2f), ("_shellOpenedDuration", 0.3f),
@@ -424,7 +424,8 @@ public class BossTests : EnemyTest
         var brain = On<RotatingLaserBrain>(go, ("healthHitBox", go.GetComponent<BoxCollider2D>()), ("openAnim", Clip(0.1f)), ("closeAnim", Clip(0.1f)),
             ("waitShootDelay", 0.2f), ("restDuration", 0.2f), ("p1shootDelay", 0.1f), ("p1shootInterval", 0.1f), ("p1shootTicks", 2), ("p2laserShootDuration", 0.5f),
             ("switchGunsDuration", 0.2f));
-        Main(go, 30, (0.66f, brain.IncreasePhase), (0.33f, brain.IncreasePhase), (0f, brain.Die));
+        var music = Mk<FMODBossParameterManager>("Music");
+        Main(go, 30, (0.66f, () => { brain.IncreasePhase(); music.IncrementBossPhaseParameter(); }), (0.33f, brain.IncreasePhase), (0f, () => { brain.Die(); music.BossDefeated(); }));
         var part = Part(go);
         Vector2[] Shots() => All<Rigidbody2D>().Where(b => b.name.StartsWith("Bullet")).Select(b => b.velocity).ToArray();
 
@@ -443,9 +444,9 @@ public class BossTests : EnemyTest
 
         part.DecreaseHealth(11, false, true);
         Assert.True(Until(() => Get<Collider2D>(Get<LaserBase>(guns[1], "laser"), "dmgCollider").enabled, 3)); // phase 2 lasers
-        Assert.Equal(2, Get<int>(brain, "phase"));
+        Assert.Equal((2, 2f), (Get<int>(brain, "phase"), FMODUnity.RuntimeManager.GlobalParameters["Boss_Phase"]));
         part.DecreaseHealth(19, false, true);
-        Assert.True(RunFinished && Rewarded);
+        Assert.True(RunFinished && Rewarded && FMODUnity.RuntimeManager.GlobalParameters["Is_Stage_Clear"] == 1);
     }
 
     [Fact]
