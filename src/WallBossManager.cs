@@ -55,7 +55,8 @@ public class WallBossManager : MonoBehaviour
             return;
         }
 
-        // The surviving layers stop, move down to fill the rows from the bottom, then start again.
+        // The surviving layers stop, move down to fill the rows from the first row up, then start
+        // again.
         cancelledLoops = 0;
         soundController.PlayGearSound();
         foreach (WallLayer layer in alive)

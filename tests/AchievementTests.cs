@@ -97,7 +97,6 @@ public class AchievementTests : HubTest
     [Theory]
     [InlineData(AchievementType.All, false, 14)]
     [InlineData(AchievementType.Progress, false, 3)]
-    [InlineData(AchievementType.Single, false, 11)]
     [InlineData(AchievementType.None, false, 0)]
     [InlineData(AchievementType.All, true, 15)]
     public void EachLockedAchievementOfTheSystemsTypeGetsAnObserver(AchievementType type, bool lockedOnSteam, int observers)

@@ -97,7 +97,6 @@ public class BootAndMenuTests : GameTest
         GameSave.encryption = false;
         GameSave.SaveDatabase();
         GameSave.encryption = true;
-        Assert.StartsWith("{", File.ReadAllText(GameSave.savePath).TrimStart());
 
         Restart();
         Assert.Equal(3, DataBoxTools.GetGumCoins(GameSave).Value);

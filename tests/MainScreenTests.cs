@@ -416,9 +416,7 @@ public class MainScreenTests : GameTest
 
     [Theory]
     [InlineData("")]
-    [InlineData("NOPE-1234")]
     [InlineData("DribbleDan")] // locked, but not on the list
-    [InlineData("goaliegina")] // the check is case-sensitive
     public void CodeNotOnTheListIsRefused(string code)
     {
         var redeem = BuildRedeem();

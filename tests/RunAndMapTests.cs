@@ -282,11 +282,14 @@ public class RunAndMapTests : MapScreenTest
         Assert.Equal("Prefabs/Stages/Shop_2", Pick(Node.Shop, 6));
         Assert.Equal("Prefabs/Stages/Special_2", Pick(Node.Special, 7));
         Assert.Equal("Prefabs/Stages/Boss_2", Pick(Node.Boss, 9));
+        // A secret node becomes a normal, mini-boss or special stage, each reached over the seeds.
+        var secrets = new HashSet<string>();
         for (int seed = 0; seed < 12; seed++)
         {
             UnityEngine.Random.InitState(seed);
-            Assert.Contains(Pick(Node.Secret, 3), new[] { "Prefabs/Stages/Normal_2_3", "Prefabs/Stages/MiniBoss_2_3", "Prefabs/Stages/Special_2" });
+            secrets.Add(Pick(Node.Secret, 3));
         }
+        Assert.Equal(new[] { "Prefabs/Stages/MiniBoss_2_3", "Prefabs/Stages/Normal_2_3", "Prefabs/Stages/Special_2" }, secrets.OrderBy(p => p));
         Assert.True(State<BoolType>(RunSave, "NextStageCreated").Value);
         Assert.False(State<BoolType>(RunSave, "Stage Finished").Value);
         // A column that no level of the table is made for has nothing to pick.

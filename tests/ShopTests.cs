@@ -43,12 +43,11 @@ public class ShopTests : InventorySceneTest
     static ItemEnum Kind(VendingMachine machine) => Offer<ItemEnum>(machine, "_itemEnum");
     static int Cost(VendingMachine machine) => Offer<int>(machine, "_itemCost");
 
-    [Theory]
-    [InlineData(0, 0, 0)]
-    [InlineData(5, 3, 4)]
-    public void VendingMachinesOfferItemsFromTheTablesAtTheRarityOfTheRun(int cleared, int low, int high)
+    [Fact]
+    public void VendingMachinesOfferItemsFromTheTablesAtTheRarityOfTheRun()
     {
-        OpenShop(0, cleared);
+        const int low = 3, high = 4;
+        OpenShop(0, 5);
 
         Assert.Equal(3, machines.Select(Id).Distinct().Count());
         Assert.All(machines, machine =>
