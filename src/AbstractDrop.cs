@@ -26,7 +26,8 @@ public abstract class AbstractDrop : MonoBehaviour
         collected = true;
         Collect();
         // The pickup may sit on a child of the thrown body, so the whole drop is removed.
-        Destroy(GetComponentInParent<Rigidbody2D>() != null ? GetComponentInParent<Rigidbody2D>().gameObject : gameObject);
+        Rigidbody2D body = GetComponentInParent<Rigidbody2D>();
+        Destroy(body != null ? body.gameObject : gameObject);
     }
 
     protected abstract void Collect();

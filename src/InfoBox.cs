@@ -24,7 +24,7 @@ public class InfoBox : MonoBehaviour
         }
         if (itemRarityText != null)
         {
-            itemRarityText.text = RarityToText(isMergable ? rarity : -1);
+            itemRarityText.text = ShopHandler.RarityToText(isMergable ? rarity : -1);
             if (InfoHandler.instance != null)
             {
                 itemRarityText.color = InfoHandler.instance.GetRarityColor(isMergable ? rarity : UniqueColorIndex);
@@ -33,30 +33,6 @@ public class InfoBox : MonoBehaviour
         if (itemDescriptionText != null)
         {
             itemDescriptionText.text = description;
-        }
-    }
-
-    /// <summary>
-    /// Same keys as ShopHandler.RarityToText: -1 is unique, 0 to 4 common to legendary.
-    /// </summary>
-    public static string RarityToText(int rarity)
-    {
-        switch (rarity)
-        {
-            case -1:
-                return LocalizeString.GetUILocalization("unique");
-            case 0:
-                return LocalizeString.GetUILocalization("common");
-            case 1:
-                return LocalizeString.GetUILocalization("uncommon");
-            case 2:
-                return LocalizeString.GetUILocalization("rare");
-            case 3:
-                return LocalizeString.GetUILocalization("epic");
-            case 4:
-                return LocalizeString.GetUILocalization("legendary");
-            default:
-                return "";
         }
     }
 }

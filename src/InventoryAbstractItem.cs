@@ -55,7 +55,6 @@ public abstract class InventoryAbstractItem : MonoBehaviour, IBeginDragHandler, 
         Description = description;
         IsMergable = isMergable;
         this.dragParent = dragParent;
-        canvasGroup = GetComponent<CanvasGroup>();
         if (iconImage != null)
         {
             iconImage.sprite = icon;

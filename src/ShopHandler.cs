@@ -453,7 +453,7 @@ public class ShopHandler : MonoBehaviour
         AbstractStageController.Instance.LeaveStageCallback -= ClearItems;
     }
 
-    public string RarityToText(int rarity)
+    public static string RarityToText(int rarity)
     {
         switch (rarity)
         {

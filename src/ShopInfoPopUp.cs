@@ -24,7 +24,7 @@ public class ShopInfoPopUp : MonoBehaviour {
     public void ShowPopup(string itemName, int itemRarity, string itemDescription, string itemCost, Vector3 position, bool isMergable) {
         transform.position = position;
         itemNameText.text = itemName;
-        itemRarityText.text = ShopHandler.instance.RarityToText(isMergable ? itemRarity : -1);
+        itemRarityText.text = ShopHandler.RarityToText(isMergable ? itemRarity : -1);
         // Unmergeable items take the colour at index 5, so rarityColors.colors needs at least six
         // entries and itemRarity must be a valid index into it.
         itemRarityText.color = isMergable ? rarityColors.colors[itemRarity] : rarityColors.colors[5];

@@ -139,7 +139,7 @@ public class BallChipTests : BallTest
         var prefab = new GameObject("Hadoken");
         prefab.AddComponent<SpriteRenderer>();
         Chip(ball, "", Put<Hadoken>(prefab, ball, ("timerLength", 1f)));
-        var move = F<PlayerInputAsset>(player.Input, "_playerInputAsset").Player.Move;
+        var move = Get<PlayerInputAsset>(player.Input, "_playerInputAsset").Player.Move;
         foreach (var direction in new[] { V(0, -1), V(0.7f, -0.5f), V(1) })
         {
             move.SetValue(direction);
@@ -230,7 +230,7 @@ public class BallChipTests : BallTest
         (box.size, box.isTrigger) = (V(2, 2), true);
         gun.AddComponent<ParticleSystem>();
         var shotgun = Chipped<Shotgun>(out var ball, "damage=7", ("shotgunDmg", Put<ShotgunDmg>(gun, null, ("damageTag", "Enemy"))));
-        var spark = F<GameObject>(shotgun, "sparkObject");
+        var spark = Get<GameObject>(shotgun, "sparkObject");
         for (int i = 0; i < 3; i++)
         {
             ball.Kick(Vector2.zero);

@@ -16,8 +16,7 @@ public abstract class BallTest : EnemyTest
     protected static Vector2 V(float x, float y = 0) => new Vector2(x, y);
     protected static void Run(float seconds) => EngineHost.Run(seconds);
     protected static void Frames(int n = 1) => EngineHost.Frames(n);
-    protected static T F<T>(object o, string field) => EngineHost.GetField<T>(o, field);
-    protected static Transform Chips(Ball b) => F<Transform>(b, "ballChipContainer");
+    protected static Transform Chips(Ball b) => Get<Transform>(b, "ballChipContainer");
 
     protected MonsterHealth E(float x, float y = 0, int hp = 10)
     {
@@ -118,7 +117,7 @@ public abstract class BallTest : EnemyTest
     /// sound controller; new sound controllers; a child for each engine part (colliders off); "everything" for masks.</summary>
     protected static T Fill<T>(T c, Ball b) where T : Component
     {
-        var snd = b == null ? null : F<FMODBallSoundController>(b, "_soundController");
+        var snd = b == null ? null : Get<FMODBallSoundController>(b, "_soundController");
         for (var t = c.GetType(); t.Assembly != typeof(Component).Assembly; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
@@ -154,10 +153,10 @@ public abstract class BallTest : EnemyTest
         UnityAction<Collision2D> hit = null, UnityAction<Collider2D> stay = null)
     {
         var f = Put<LANRIRIA_CollisionForward2D>(on.gameObject, null, ("Tags", new[] { tag }));
-        if (enter != null) UnityEventTools.AddPersistentListener(F<TriggerEvent2D>(f, "EnterTriggerEvent"), enter);
-        if (exit != null) UnityEventTools.AddPersistentListener(F<TriggerEvent2D>(f, "ExitTriggerEvent"), exit);
-        if (stay != null) UnityEventTools.AddPersistentListener(F<TriggerEvent2D>(f, "StayTriggerEvent"), stay);
-        if (hit != null) UnityEventTools.AddPersistentListener(F<CollisionEvent2D>(f, "EnterCollisionEvent"), hit);
+        if (enter != null) UnityEventTools.AddPersistentListener(Get<TriggerEvent2D>(f, "EnterTriggerEvent"), enter);
+        if (exit != null) UnityEventTools.AddPersistentListener(Get<TriggerEvent2D>(f, "ExitTriggerEvent"), exit);
+        if (stay != null) UnityEventTools.AddPersistentListener(Get<TriggerEvent2D>(f, "StayTriggerEvent"), stay);
+        if (hit != null) UnityEventTools.AddPersistentListener(Get<CollisionEvent2D>(f, "EnterCollisionEvent"), hit);
     }
 
     static (List<string>, List<int>) Parse(string stats)
@@ -376,9 +375,9 @@ public class BallTests : BallTest
         Frames();
         ball.Kick(V(12));
         ball.Kick(V(12));
-        Assert.Equal(5, F<ParticleSystem>(nano, "dmgParticles").particleCount);
+        Assert.Equal(5, Get<ParticleSystem>(nano, "dmgParticles").particleCount);
         ball.StopBall(Vector2.zero);
-        Assert.True(F<ParticleSystem>(nano, "returnParticles").isPlaying);
+        Assert.True(Get<ParticleSystem>(nano, "returnParticles").isPlaying);
     }
 
     [Fact]

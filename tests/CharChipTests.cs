@@ -49,7 +49,7 @@ public class CharChipTests : BallTest
         Fwd(range, "Ball", exit: chip.TriggerLeave, stay: chip.TriggerStay);
         var ball = StageBall(-1.5f);
         Frames(3);
-        var aim = F<GameObject>(chip, "AimObject");
+        var aim = Get<GameObject>(chip, "AimObject");
         Assert.Equal((true, -1.5f), (aim.activeSelf, aim.transform.position.x));
         ball.transform.position = new Vector3(5, 0);
         Frames(2);
@@ -151,10 +151,10 @@ public class CharChipTests : BallTest
         Equip<GroundedChip>(p, "kick_strength=25", ("_timerThreshold", 0.5f));
         Set(p, ("OnGrounded", true));
         Run(0.7f);
-        Assert.Equal(11.25f, F<float>(kick, "_kickVelocity"), 3); // 5 x (1 + 10 x 1.25 / 10)
+        Assert.Equal(11.25f, Get<float>(kick, "_kickVelocity"), 3); // 5 x (1 + 10 x 1.25 / 10)
         Set(p, ("OnGrounded", false));
         Frames();
-        Assert.Equal(10f, F<float>(kick, "_kickVelocity"), 3);
+        Assert.Equal(10f, Get<float>(kick, "_kickVelocity"), 3);
     }
 
     [Fact]
@@ -163,7 +163,7 @@ public class CharChipTests : BallTest
         var (p, _, _) = Pl();
         var enemy = E(-3, -1.5f);
         var prefab = Put<JumpOnEnemyDMGChip>(new GameObject("Stomp"), null);
-        var foot = F<GameObject>(prefab, "colliderObject");
+        var foot = Get<GameObject>(prefab, "colliderObject");
         foot.transform.localPosition = new Vector3(0, -0.8f);
         foot.AddComponent<BoxCollider2D>().isTrigger = true;
         Fwd(foot.transform, "Enemy", prefab.TriggerCollision);
@@ -180,7 +180,7 @@ public class CharChipTests : BallTest
         Equip<OverCharge>(p, "");
         p.gameObject.SetActive(true);
         Frames();
-        Assert.Equal(6f, F<float>(kick, "_maxPower")); // twice MaxEnergy 3
+        Assert.Equal(6f, Get<float>(kick, "_maxPower")); // twice MaxEnergy 3
     }
 
     [Fact]
@@ -193,7 +193,7 @@ public class CharChipTests : BallTest
         Frames();
         stop.StartAbility();
         stop.TriggerStay(ball.GetComponent<Collider2D>());
-        Assert.Equal(0.625f, F<SpriteRenderer>(chip, "targetIcon").size.y); // a sure redirect
+        Assert.Equal(0.625f, Get<SpriteRenderer>(chip, "targetIcon").size.y); // a sure redirect
         kick.TriggerStay(ball.GetComponent<Collider2D>());
         Assert.Equal(5f / 3f, ball.RBody.velocity.y / ball.RBody.velocity.x, 3); // from the player at the enemy
     }
