@@ -155,7 +155,7 @@ public class GumMachineTests : HubTest
 
         Assert.Equal(3, DataBoxTools.GetGumCoins(GameSave).Value);
         Assert.Equal(new[] { "b_heavy" }, Locked(GameSave, "Balls"));
-        Assert.Equal(new[] { "bc_speed" }, Locked(GameSave, "BallChips"));
+        Assert.Equal(new[] { "bc_charge" }, Locked(GameSave, "BallChips"));
         Assert.Equal(new[] { "c_bonuslife" }, Locked(GameSave, "CharChips"));
         Assert.Contains("Log: Not enough GumCoins!", Debug.Messages);
     }
@@ -192,7 +192,7 @@ public class GumMachineTests : HubTest
 
         PullLever();
         Assert.Equal((1, 1), (empty, unlocked));
-        Assert.Equal(new[] { "c_health", "c_bonuslife" }, Unlocked(GameSave, "CharChips"));
+        Assert.Equal(new[] { "c_shield", "c_bonuslife" }, Unlocked(GameSave, "CharChips"));
         Assert.Equal(5, DataBoxTools.GetGumCoins(GameSave).Value);
         EngineHost.Run(5f);
         Assert.False(MachineInteractable.activeSelf);

@@ -45,6 +45,15 @@ public abstract class InventorySceneTest : GameTest
         return id;
     }
 
+    /// <summary>A bonus-life chip in the new items whose CharacterStat names MaxHealth, so equipping it raises MaxHealth by its count.</summary>
+    protected string MaxHealthChip()
+    {
+        string id = NewItem(ItemEnum.CharacterChip, "c_bonuslife");
+        RunSave.GetData<StringListType>("Chips", id, "CharacterStat").Value = new List<string> { "MaxHealth" };
+        RunSave.SaveDatabase();
+        return id;
+    }
+
     protected DataboxObject SavedRun()
     {
         var run = Db(RunSave.savePath, true);
@@ -222,7 +231,7 @@ public class InventoryTests : InventorySceneTest
     public void ItemsDroppedIntoFittingSlotsAreEquippedOthersRefusedAndMovingOutUnequips()
     {
         NewRun();
-        string chip = NewItem(ItemEnum.CharacterChip, "c_health"), ball = NewItem(ItemEnum.Ball, "b_heavy"), ballChip = NewItem(ItemEnum.BallChip, "bc_speed");
+        string chip = MaxHealthChip(), ball = NewItem(ItemEnum.Ball, "b_heavy"), ballChip = NewItem(ItemEnum.BallChip, "bc_charge");
         OpenInventory();
         string equipped = CharacterList("Chips")[0];
         int health = CharacterStat("MaxHealth").Value;
@@ -262,18 +271,19 @@ public class InventoryTests : InventorySceneTest
     {
         NewRun();
         string equipped = CharacterList("Chips")[0];
-        string a = NewItem(ItemEnum.CharacterChip, "c_health"), b = NewItem(ItemEnum.CharacterChip, "c_health"), c = NewItem(ItemEnum.CharacterChip, "c_health");
+        string a = MaxHealthChip(), b = MaxHealthChip(), c = MaxHealthChip(), d = MaxHealthChip();
         OpenInventory();
         int health = CharacterStat("MaxHealth").Value;
 
         Move(Item(a).InventorySlot, Item(b).InventorySlot);
-        Move(Item(c).InventorySlot, Item(equipped).InventorySlot);
+        Drag(Item(d), Chips.Slots[1]);
+        Move(Item(c).InventorySlot, Item(d).InventorySlot);
         EngineHost.Frames(30);
 
-        Assert.All(new[] { b, equipped }, id => Assert.Equal(new[] { 1, 1, Leveled(id, ItemEnum.CharacterChip, 1) },
+        Assert.All(new[] { b, d }, id => Assert.Equal(new[] { 1, 1, Leveled(id, ItemEnum.CharacterChip, 1) },
             new[] { Item(id).Rarity, Rarity(id, ItemEnum.CharacterChip), Stat(id, ItemEnum.CharacterChip) }));
-        Assert.Equal(health + 1, SavedHealth());
-        Assert.Equal(new[] { equipped, b }, RunSave.GetEntriesFromTable("Chips").Keys);
+        Assert.Equal(health + 2, SavedHealth());
+        Assert.Equal(new[] { equipped, b, d }, RunSave.GetEntriesFromTable("Chips").Keys);
         Assert.Equal(new[] { b }, InventoryList("NewItems").Select(i => i.Id));
         Assert.Equal(new[] { b }, ItemsIn(NewItems).Select(i => i.ID));
     }
@@ -284,7 +294,7 @@ public class InventoryTests : InventorySceneTest
     public void ItemsAtTheTopRarityOrNotMergeableDoNotMerge(int rarity, bool mergeable)
     {
         NewRun();
-        string a = NewItem(ItemEnum.BallChip, "bc_speed", rarity), b = NewItem(ItemEnum.BallChip, "bc_speed", rarity);
+        string a = NewItem(ItemEnum.BallChip, "bc_charge", rarity), b = NewItem(ItemEnum.BallChip, "bc_charge", rarity);
         foreach (var id in new[] { a, b }) RunSave.GetData<BoolType>("BallChips", id, "IsMergable").Value = mergeable;
         RunSave.SaveDatabase();
         OpenInventory();
@@ -317,7 +327,7 @@ public class InventoryTests : InventorySceneTest
     public void TheInputHandlerMovesQuickMergesQuickEquipsAndRemoves()
     {
         NewRun();
-        string a = NewItem(ItemEnum.BallChip, "bc_speed"), b = NewItem(ItemEnum.BallChip, "bc_speed"), chip = NewItem(ItemEnum.CharacterChip, "c_health");
+        string a = NewItem(ItemEnum.BallChip, "bc_charge"), b = NewItem(ItemEnum.BallChip, "bc_charge"), chip = MaxHealthChip();
         OpenInventory();
         string ball = CharacterList("Balls")[0], ballChip = BallChips(ball)[0];
         int health = CharacterStat("MaxHealth").Value;

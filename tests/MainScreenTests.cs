@@ -286,12 +286,12 @@ public class MainScreenTests : GameTest
         Unlock("GoalieGina");
         BuildSelection();
         Assert.Equal(("StrikerSteve_desc", "5", "5 %"), (description.text, hpText.text, critText.text));
-        Assert.Equal(new[] { "b_basic", "c_health", null, null }, Enumerable.Range(0, 4).Select(PreviewItem));
+        Assert.Equal(new[] { "b_basic", "c_shield", null, null }, Enumerable.Range(0, 4).Select(PreviewItem));
         Assert.All(hpPoints, p => Assert.Same(light, p.sprite));
 
         window.GoRight();
         Assert.Equal(("GoalieGina_desc", "7"), (description.text, hpText.text));
-        Assert.Equal(new[] { "b_heavy", "c_health" }, Enumerable.Range(0, 2).Select(PreviewItem));
+        Assert.Equal(new[] { "b_heavy", "c_shield" }, Enumerable.Range(0, 2).Select(PreviewItem));
         Assert.Equal(new[] { pinkDark, pinkDark, light, light, light }, hpPoints.Select(p => p.sprite));
 
         // The locked character: black card, zero stats, no select.

@@ -43,10 +43,24 @@ public abstract class StageTest : GameTest
         RunSave.GetData<BoolType>("Game", "GameRunState", "Ongoing").Value = true;
         RunSave.SaveDatabase();
 
-        foreach (var (table, make) in new (string, Func<string, GameObject>)[] { ("Characters", Character), ("Chips", n => new GameObject(n).AddComponent<HealthChip>().gameObject),
-            ("BallChips", n => new GameObject(n).AddComponent<ComboDamage>().gameObject), ("Balls", BallPrefab) })
+        foreach (var (table, make) in new (string, Func<string, GameObject>)[] { ("Characters", Character), ("Chips", ChipPrefab), ("BallChips", ChipPrefab), ("Balls", BallPrefab) })
             foreach (var entry in Initial.GetEntriesFromTable(table))
                 EngineHost.RegisterResource(Initial.GetData<ResourceType>(table, entry.Key, "Prefab").resourcePath, Prefab(make(entry.Key)));
+    }
+
+    /// <summary>The prefab of each chip the tables ship, with the script its entry stands for.</summary>
+    GameObject ChipPrefab(string name)
+    {
+        var go = new GameObject(name);
+        _ = name switch
+        {
+            "c_shield" => (Component)Set(go.AddComponent<ShieldChip>(), ("spriteObject", Child(go, "Shield")), ("_shieldSound", go.AddComponent<StudioEventEmitter>())),
+            "c_bonuslife" => Set(go.AddComponent<BonusLifeChip>(), ("runSave", RunSave)),
+            "bc_combo" => Set(go.AddComponent<ComboDamage>(), ("particleSystem", Child(go, "Particles").AddComponent<ParticleSystem>())),
+            "bc_charge" => Set(go.AddComponent<ChargeEffect>(), ("particleSystem", Child(go, "Particles").AddComponent<ParticleSystem>())),
+            _ => throw new ArgumentException("No script stands for " + name)
+        };
+        return go;
     }
 
     protected static GameObject Prefab(GameObject go)
@@ -232,10 +246,14 @@ public class StageTests : StageTest
         Assert.Equal(new Vector3(3, 2, 0), spawn.position);
         Assert.True(Player.activeSelf);
         Assert.Equal(3f, Player.transform.position.x, 3);
-        Assert.Single(Player.GetComponentsInChildren<HealthChip>());
+        var shield = Assert.Single(Player.GetComponentsInChildren<ShieldChip>());
+        Assert.Equal(new[] { "cooldown" }, shield.StatNames);
+        Assert.Equal(new[] { 5 }, shield.StatValues);
         var ball = Assert.Single(stage.GetBallInstances());
         Assert.True(ball.gameObject.activeSelf);
-        Assert.NotNull(ball.GetComponentInChildren<ComboDamage>());
+        var combo = ball.GetComponentInChildren<ComboDamage>();
+        Assert.Equal(new[] { "damage" }, combo.StatNames);
+        Assert.Equal(new[] { 1 }, combo.StatValues);
         Assert.Equal(5, ball.CritChance);
         Assert.Equal(2, stage.EnemyLevel);
         // HP grows by HpScaling percent per squared enemy level: 100 + 100/100 * 1 * 4.
@@ -273,7 +291,7 @@ public class StageTests : StageTest
     {
         PlayStage(sceneContent: () => Add<RetryMenu>(("menu", new GameObject("Menu"))));
         if (giveUp) stage.ShowRetryMenu();
-        else Player.GetComponent<PlayerHealth>().DecreaseHealth(5);
+        else BreakShieldAndHit(5);
 
         Assert.False(SavedRun().GetData<BoolType>("Game", "GameRunState", "Ongoing").Value);
         EngineHost.Run(3.9f);
@@ -454,12 +472,22 @@ public class StageTests : StageTest
         Assert.Equal(0f, EngineHost.GetField<float>(drops, "luckyFactor"));
     }
 
+    /// <summary>The character's starting shield chip takes the first hit; the next one after the short invulnerability hurts.</summary>
+    void BreakShieldAndHit(int damage)
+    {
+        var health = Player.GetComponent<PlayerHealth>();
+        health.DecreaseHealth(damage);
+        Assert.Equal(5, health.CurrentHP.Value);
+        EngineHost.Run(0.6f);
+        health.DecreaseHealth(damage);
+    }
+
     [Fact]
     public void TouchingPickupsPaysCoinsHealsAddsItemsAndGumCoins()
     {
         PlayStage(money: 1);
         var health = Player.GetComponent<PlayerHealth>();
-        health.DecreaseHealth(3);
+        BreakShieldAndHit(3);
         int gum = DataBoxTools.GetGumCoins(GameSave).Value;
         var at = new Vector3(30, 0, 0);
         drops.CoinDrop(at, 2);
@@ -509,5 +537,3 @@ public class StageTests : StageTest
     }
 }
 
-/// <summary>Stands for the script of the c_health chip prefab, which src does not name.</summary>
-public class HealthChip : CharChip { }
