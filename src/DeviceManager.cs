@@ -46,8 +46,8 @@ public class DeviceManager : MonoBehaviour
 
     public void OnControlsChanged(UnityEngine.InputSystem.PlayerInput input)
     {
-        // The event is raised only when the scheme name changes; a device change within the same
-        // scheme is ignored.
+        // The event is raised on every device change; a device change within the same scheme is
+        // ignored.
         if (playerInput.currentControlScheme != currentControlScheme)
         {
             Debug.Log("CurrentControlScheme:" + currentControlScheme);

@@ -115,6 +115,12 @@ public class BootAndMenuTests : GameTest
         Restart();
         Assert.True(SettingsSave.EntryExists("Settings", "Audio"));
         Assert.True(SettingsSave.EntryExists("Settings", "Streaming"));
+
+        // An empty (unreadable) settings file is rebuilt too, and the game save still loads.
+        File.WriteAllText(SettingsSave.savePath, "");
+        Restart();
+        Assert.True(SettingsSave.EntryExists("Settings", "Audio"));
+        Assert.Contains("StrikerSteve", DataBoxTools.GetUnlockedCharacters(GameSave).Value);
     }
 
     [Fact]

@@ -31,9 +31,8 @@ namespace DG.Tweening
             tweens.RemoveAll(t => !t.active || t.sequenced);
         }
 
-        // For the host and tests: running top-level tweens (of one target, if given), and dropping them all.
+        // For the host and tests: running top-level tweens (of one target, if given).
         internal static int TweenCount(object target = null) => tweens.FindAll(t => t.active && !t.sequenced && (target == null || ReferenceEquals(t.target, target))).Count;
-        internal static void Clear() => tweens.Clear();
     }
 
     public static class TweenSettingsExtensions

@@ -5,14 +5,10 @@ using System.Collections.Generic;
 namespace DG.Tweening
 {
     public delegate void TweenCallback();
-    public enum LoopType { Restart, Yoyo, Incremental }
+    public enum LoopType { Restart, Yoyo }
     public enum RotateMode { Fast, FastBeyond360 }
-    public enum Ease
-    {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc,
-        InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce, Flash, InFlash, OutFlash, InOutFlash
-    }
+    // The game's eases, numbered as in DOTween: Easing.Eval reads the family and kind from the number.
+    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InCubic = 8, InOutCubic = 10, InOutExpo = 19, OutBounce = 30, InOutBounce, Flash }
 
     public abstract class Tween
     {
@@ -34,7 +30,6 @@ namespace DG.Tweening
         {
             float t = duration > 0 ? Math.Clamp(time / duration, 0f, 1f) : 1f;
             float e = loopType == LoopType.Yoyo && loop % 2 == 1 ? Easing.Eval(ease, 1f - t) : Easing.Eval(ease, t);
-            if (loopType == LoopType.Incremental) e += loop;
             Apply(e, t);
         }
 
@@ -148,10 +143,10 @@ namespace DG.Tweening
         internal static float Eval(Ease e, float t)
         {
             if (e == Ease.Unset) e = Ease.OutQuad;
-            if (e == Ease.Linear || e >= Ease.Flash) return t;
+            if (e == Ease.Linear || e == Ease.Flash) return t;
             int family = ((int)e - 2) / 3, kind = ((int)e - 2) % 3;
             if (family == 9)
-                return kind == 0 ? 1f - OutBounce(1f - t) : kind == 1 ? OutBounce(t)
+                return kind == 1 ? OutBounce(t)
                     : t < 0.5f ? (1f - OutBounce(1f - 2f * t)) / 2f : (1f + OutBounce(2f * t - 1f)) / 2f;
             return kind == 0 ? In(family, t) : kind == 1 ? 1f - In(family, 1f - t)
                 : t < 0.5f ? In(family, 2f * t) / 2f : 1f - In(family, 2f - 2f * t) / 2f;
@@ -164,12 +159,7 @@ namespace DG.Tweening
                 case 0: return 1f - (float)Math.Cos(t * Math.PI / 2);
                 case 1: return t * t;
                 case 2: return t * t * t;
-                case 3: return t * t * t * t;
-                case 4: return t * t * t * t * t;
-                case 5: return t <= 0f ? 0f : (float)Math.Pow(2, 10 * (t - 1));
-                case 6: return 1f - (float)Math.Sqrt(Math.Max(0f, 1f - t * t));
-                case 7: return t <= 0f || t >= 1f ? t : -(float)(Math.Pow(2, 10 * (t - 1)) * Math.Sin((t - 1.075) * 2 * Math.PI / 0.3));
-                default: return t * t * (2.70158f * t - 1.70158f);
+                default: return t <= 0f ? 0f : (float)Math.Pow(2, 10 * (t - 1));
             }
         }
 

@@ -53,7 +53,7 @@ namespace Databox
             else
             {
                 try { root = JObject.Parse(text); }
-                catch (JsonException e) { throw new Exception("Databox: invalid JSON in " + path + " (" + e.Message + ")", e); }
+                catch (JsonException e) { UnityEngine.Debug.LogError("Databox: invalid JSON in " + path + " (" + e.Message + ")"); return null; }
             }
             var tables = new Dictionary<string, Dictionary<string, DataboxObject.DatabaseEntry>>();
             foreach (var table in root.Properties())

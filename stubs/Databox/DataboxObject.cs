@@ -27,7 +27,7 @@ namespace Databox
 
         internal Dictionary<string, Dictionary<string, DatabaseEntry>> tables = new Dictionary<string, Dictionary<string, DatabaseEntry>>();
 
-        /// <summary>Replaces the data with the file's. A missing file leaves the data as is and databaseLoaded false.</summary>
+        /// <summary>Replaces the data with the file's. A missing file, or a plain one that is not JSON, leaves the data as is and databaseLoaded false.</summary>
         public void LoadDatabase()
         {
             if (string.IsNullOrEmpty(savePath) || !File.Exists(savePath))
@@ -37,7 +37,9 @@ namespace Databox
                 return;
             }
             databaseLoaded = false;
-            tables = DataboxJson.Read(File.ReadAllText(savePath), encryption, savePath);
+            var read = DataboxJson.Read(File.ReadAllText(savePath), encryption, savePath);
+            if (read == null) return;
+            tables = read;
             databaseLoaded = true;
             OnDatabaseLoaded?.Invoke();
         }

@@ -28,7 +28,6 @@ public class FloatType : Databox.DataboxType
 {
     public float Value;
     public FloatType() { }
-    public FloatType(float value) { Value = value; }
 }
 
 [Serializable]
@@ -69,6 +68,5 @@ public class ResourceType : Databox.DataboxType
 {
     public string resourcePath = "";
     public ResourceType() { }
-    public ResourceType(string path) { resourcePath = path; }
     public UnityEngine.Object Load() => UnityEngine.Resources.Load(resourcePath);
 }

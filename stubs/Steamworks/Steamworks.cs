@@ -3,14 +3,10 @@ using System.Collections.Generic;
 
 namespace Steamworks
 {
-    public enum EGamepadTextInputMode { k_EGamepadTextInputModeNormal = 0, k_EGamepadTextInputModePassword = 1 }
-    public enum EGamepadTextInputLineMode { k_EGamepadTextInputLineModeSingleLine = 0, k_EGamepadTextInputLineModeMultipleLines = 1 }
+    public enum EGamepadTextInputMode { k_EGamepadTextInputModeNormal = 0 }
+    public enum EGamepadTextInputLineMode { k_EGamepadTextInputLineModeSingleLine = 0 }
 
-    public struct GamepadTextInputDismissed_t
-    {
-        public bool m_bSubmitted;
-        public uint m_unSubmittedText;
-    }
+    public struct GamepadTextInputDismissed_t { }
 
     public static class SteamUserStats
     {
@@ -59,14 +55,9 @@ namespace Steamworks
     public sealed class Callback<T>
     {
         public delegate void DispatchDelegate(T param);
-        static readonly List<Callback<T>> registered = new List<Callback<T>>();
         readonly DispatchDelegate func;
         Callback(DispatchDelegate func) { this.func = func; }
 
-        public static Callback<T> Create(DispatchDelegate func) { var c = new Callback<T>(func); registered.Add(c); return c; }
-
-        /// <summary>For tests: delivers a Steam callback to every created Callback&lt;T&gt;.</summary>
-        internal static void Dispatch(T param) { foreach (var c in registered.ToArray()) c.func(param); }
-        internal static void Clear() => registered.Clear();
+        public static Callback<T> Create(DispatchDelegate func) => new Callback<T>(func);
     }
 }

@@ -25,7 +25,7 @@ namespace TMPro
 
     public class TMP_InputField : Selectable
     {
-        public enum InputType { Standard, AutoCorrect, Password }
+        public enum InputType { Standard, Password = 2 }
         public string text { get; set; } = "";
         public InputType inputType { get; set; }
         public void ForceLabelUpdate() { }
@@ -35,7 +35,6 @@ namespace TMPro
     {
         public class OptionData
         {
-            public OptionData() { }
             public OptionData(string text) { this.text = text; }
             public string text { get; set; }
         }

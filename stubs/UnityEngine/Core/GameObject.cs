@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum SendMessageOptions { DontRequireReceiver = 1 }
 
     public sealed class GameObject : Object
     {
@@ -117,17 +117,13 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (m_Destroyed || !activeInHierarchy) return;
-            bool found = false;
             foreach (var c in m_Components.ToArray())
             {
                 if (c is not MonoBehaviour mb || mb.m_Destroyed) continue;
                 var mi = Messages.Find(mb.GetType(), methodName, value);
                 if (mi == null) continue;
-                found = true;
                 EngineHost.Call(mb, mi, mi.GetParameters().Length == 0 ? null : new[] { value });
             }
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError($"SendMessage {methodName} has no receiver!");
         }
     }
 

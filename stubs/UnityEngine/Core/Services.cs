@@ -91,7 +91,7 @@ namespace UnityEngine
         public int width, height, refreshRate;
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, Windowed = 3 }
 
     public static class Screen
     {
@@ -126,7 +126,7 @@ namespace UnityEngine
         public static bool visible { get; set; } = true;
     }
 
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
+    public enum DeviceType { Handheld = 1, Desktop = 3 }
 
     public static class SystemInfo
     {

@@ -11,7 +11,6 @@ namespace UnityEngine
         public static Shape Capsule(Vector2 p, Vector2 size) => Box(p.x, p.y, size.x / 2, size.y / 2);
 
         public Shape Grow(Shape m) => Circle && m.Circle ? Circ(X, Y, R + m.R) : Box(X, Y, Hx + m.Hx, Hy + m.Hy);
-        public Vector2 Center => new Vector2(X, Y);
 
         public Vector2 Closest(float px, float py)
         {

@@ -60,9 +60,9 @@ namespace UnityEngine
 
     public enum ForceMode2D { Force = 0, Impulse = 1 }
     public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
-    public enum CapsuleDirection2D { Vertical = 0, Horizontal = 1 }
+    public enum CapsuleDirection2D { Vertical = 0 }
     [Flags]
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezePosition = 3, FreezeRotation = 4, FreezeAll = 7 }
+    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezeAll = 7 }
 
     public class Collider : Component { }
     public class Collision

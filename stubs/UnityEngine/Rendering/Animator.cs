@@ -27,7 +27,6 @@ namespace UnityEngine
         static string NameOf(int id) { lock (hashNames) return hashNames.TryGetValue(id, out var n) ? n : id.ToString(); }
 
         public void SetTrigger(string name) => firedTriggers.Add(name);
-        public void SetTrigger(int id) => SetTrigger(NameOf(id));
         public void SetBool(string name, bool value) => bools[name] = value;
         public void SetBool(int id, bool value) => SetBool(NameOf(id), value);
         public void SetFloat(int id, float value) => floats[NameOf(id)] = value;

@@ -23,7 +23,7 @@ namespace UnityEngine
         }
     }
 
-    public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
+    public enum SpriteMaskInteraction { None }
 
     public sealed class SpriteRenderer : Renderer
     {

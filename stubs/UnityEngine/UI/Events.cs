@@ -19,7 +19,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) => runtime.Add(call);
         public void Invoke() { foreach (var c in Calls()) ((UnityAction)c)(); }
     }
 

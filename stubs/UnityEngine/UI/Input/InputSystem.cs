@@ -5,34 +5,31 @@ using UnityEngine.Events;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+    public enum InputActionPhase { Started = 2, Performed, Canceled }
 
     [Serializable]
     public class InputAction
     {
         object m_Value;
-        InputActionPhase m_Phase;
         public InputAction() { }
         public InputAction(string name) { this.name = name; }
         public string name { get; }
         public bool enabled { get; private set; }
-        public InputActionPhase phase => enabled ? m_Phase : InputActionPhase.Disabled;
         [field: NonSerialized] public event Action<CallbackContext> started, performed, canceled;
-        public void Enable() { if (!enabled) m_Phase = InputActionPhase.Waiting; enabled = true; }
+        public void Enable() { enabled = true; }
         public void Disable() { enabled = false; m_Value = null; }
         public TValue ReadValue<TValue>() where TValue : struct => enabled ? Convert<TValue>(m_Value) : default;
 
         // Host-facing: press (started then performed; value defaults to 1), release (canceled), a lone
         // performed with a value, or a value without callbacks. Callbacks fire only while enabled.
         public void Press(object value = null) { m_Value = value ?? 1f; Fire(InputActionPhase.Started); Fire(InputActionPhase.Performed); }
-        public void Release() { m_Value = null; Fire(InputActionPhase.Canceled); m_Phase = InputActionPhase.Waiting; }
+        public void Release() { m_Value = null; Fire(InputActionPhase.Canceled); }
         public void Perform(object value) { m_Value = value; Fire(InputActionPhase.Performed); }
         public void SetValue<TValue>(TValue value) where TValue : struct => m_Value = value;
 
         void Fire(InputActionPhase p)
         {
             if (!enabled) return;
-            m_Phase = p;
             var ctx = new CallbackContext(this, p);
             (p == InputActionPhase.Started ? started : p == InputActionPhase.Performed ? performed : canceled)?.Invoke(ctx);
         }
@@ -54,7 +51,6 @@ namespace UnityEngine.InputSystem
             public InputActionPhase phase { get; }
             public bool started => phase == InputActionPhase.Started;
             public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
             public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(m_Value);
         }
     }
@@ -86,14 +82,6 @@ namespace UnityEngine.InputSystem
             if (throwIfNotFound) throw new ArgumentException($"No action map '{nameOrId}'");
             return null;
         }
-        public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false)
-        {
-            int slash = actionNameOrId.IndexOf('/');
-            if (slash >= 0) return FindActionMap(actionNameOrId.Substring(0, slash), throwIfNotFound)?.FindAction(actionNameOrId.Substring(slash + 1), throwIfNotFound);
-            foreach (var m in m_Maps) { var a = m.FindAction(actionNameOrId); if (a != null) return a; }
-            if (throwIfNotFound) throw new ArgumentException($"No action '{actionNameOrId}'");
-            return null;
-        }
         public InputActionMap AddActionMap(string name) { var m = new InputActionMap(name); m_Maps.Add(m); return m; }
         public void Enable() { foreach (var m in m_Maps) m.Enable(); }
         public void Disable() { foreach (var m in m_Maps) m.Disable(); }
@@ -114,11 +102,10 @@ namespace UnityEngine.InputSystem
         public string currentControlScheme { get; private set; }
         public InputDevice[] devices { get; private set; } = new InputDevice[0];
 
-        // Also the host's way to change scheme: fires controlsChangedEvent when the scheme name changes.
+        // Also the host's way to change scheme or devices: fires controlsChangedEvent on every switch, as the engine does on every device change.
         public bool SwitchCurrentControlScheme(string controlScheme, params InputDevice[] devices)
         {
             this.devices = devices ?? new InputDevice[0];
-            if (controlScheme == currentControlScheme) return true;
             currentControlScheme = controlScheme;
             controlsChangedEvent.Invoke(this);
             return true;

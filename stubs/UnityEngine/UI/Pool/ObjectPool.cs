@@ -6,13 +6,11 @@ namespace UnityEngine.Pool
 {
     public interface IObjectPool<T> where T : class
     {
-        int CountInactive { get; }
         T Get();
         void Release(T element);
-        void Clear();
     }
 
-    public class ObjectPool<T> : IObjectPool<T>, IDisposable where T : class
+    public class ObjectPool<T> : IObjectPool<T> where T : class
     {
         readonly Stack<T> m_Stack;
         readonly Func<T> m_Create;
@@ -30,14 +28,10 @@ namespace UnityEngine.Pool
             m_CollectionCheck = collectionCheck; m_MaxSize = maxSize;
         }
 
-        public int CountAll { get; private set; }
-        public int CountActive => CountAll - CountInactive;
-        public int CountInactive => m_Stack.Count;
-
         public T Get()
         {
             T element;
-            if (m_Stack.Count == 0) { element = m_Create(); CountAll++; }
+            if (m_Stack.Count == 0) element = m_Create();
             else element = m_Stack.Pop();
             m_OnGet?.Invoke(element);
             return element;
@@ -48,17 +42,8 @@ namespace UnityEngine.Pool
             if (m_CollectionCheck && m_Stack.Contains(element))
                 throw new InvalidOperationException("Trying to release an object that has already been released to the pool.");
             m_OnRelease?.Invoke(element);
-            if (CountInactive < m_MaxSize) m_Stack.Push(element);
-            else { CountAll--; m_OnDestroy?.Invoke(element); }
+            if (m_Stack.Count < m_MaxSize) m_Stack.Push(element);
+            else m_OnDestroy?.Invoke(element);
         }
-
-        public void Clear()
-        {
-            foreach (var e in m_Stack) m_OnDestroy?.Invoke(e);
-            m_Stack.Clear();
-            CountAll = 0;
-        }
-
-        public void Dispose() => Clear();
     }
 }
