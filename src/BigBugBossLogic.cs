@@ -102,7 +102,7 @@ public class BigBugBossLogic : Enemy
             anim.SetBool("Crash", true);
             running = false;
             rb.velocity = Vector2.zero;
-            rb.AddForce(-walkSpeed * transform.right * 3, ForceMode2D.Impulse);
+            rb.AddForce(-walkSpeed * Mathf.Sign(transform.localScale.x) * Vector2.right * 3, ForceMode2D.Impulse);
             StartCoroutine(WaitThanTurn(1));
         }
         else

@@ -76,10 +76,8 @@ public class BossDeathRemains : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        if (collision.transform.CompareTag("LevelElements") || collision.transform.CompareTag("Ball"))
+        if (playSoundOnCollisionEnter && (collision.transform.CompareTag("LevelElements") || collision.transform.CompareTag("Ball")))
         {
-            // Needs a StudioEventEmitter on the same object; playSoundOnCollisionEnter is not
-            // checked here.
             _emitter.Play();
         }
     }

@@ -37,9 +37,7 @@ public class FMODEventToPlayerAngle : MonoBehaviour
         }
         else
         {
-            // Seeds the previous position with the same normalized form used in CalculateAngle, so
-            // the first difference compares like with like.
-            _prevEventPosition = transform.position.normalized;
+            _prevEventPosition = transform.position;
         }
         
         if(_isBall) 
@@ -72,10 +70,8 @@ public class FMODEventToPlayerAngle : MonoBehaviour
 
     private void CalculateAngle()
     {
-        // Positions are normalized, so only their directions from the world origin count, not
-        // their distance.
-        _playerPosition = new Vector2(_player.transform.position.x, _player.transform.position.y).normalized;
-        _eventPosition = new Vector2(transform.position.x, transform.position.y).normalized;
+        _playerPosition = new Vector2(_player.transform.position.x, _player.transform.position.y);
+        _eventPosition = new Vector2(transform.position.x, transform.position.y);
         _eventToPlayerVector = _playerPosition - _eventPosition;
         
         // Calculate Movement Direction

@@ -337,8 +337,8 @@ public class LargeExploderBrain : Enemy
         }
         
         // Treated as a percent. For example, a scale of 5 at level 4 gives 20, which cuts the
-        // attack gap by 20% and scales shot timing by 1.2. At 100 or more the gap reaches zero or
-        // goes negative.
+        // attack gap and the gap between laser shots by 20%. At 100 or more the gaps reach zero or
+        // go negative.
         var enemyMultiplierValue = abstractStageController.difficultyStats.AttackCooldownScale * 
                                    abstractStageController.EnemyLevel;
         
@@ -348,7 +348,7 @@ public class LargeExploderBrain : Enemy
         }
 
         p1TimeBetweenAttacks -= p1TimeBetweenAttacks / 100 * enemyMultiplierValue;
-        laser.ChangeTimeBetweenShots(1 + enemyMultiplierValue / 100);
+        laser.ChangeTimeBetweenShots(1 - enemyMultiplierValue / 100);
             
     }
 }

@@ -14,8 +14,12 @@ public class MusicStarter : MonoBehaviour
     {
         ResetParamter();
 
-        // Subscribes to a static event and never unsubscribes.
         AbstractStageController.OnStageCleared += StageFinished;
+    }
+
+    private void OnDestroy()
+    {
+        AbstractStageController.OnStageCleared -= StageFinished;
     }
 
     /// <summary>

@@ -235,7 +235,7 @@ public class NutBoss : Enemy
                         _rotateClockwise = !_rotateClockwise;
                     }
                     CancelInvoke("MoveCore");
-                    _core.DOMove(_coreInitLocalPos, .5f);
+                    _core.DOLocalMove(_coreInitLocalPos, .5f);
                     CloseShells();
                     // The wait covers the shell close time plus the pause, so the next PhaseTwo
                     // cycle opens only after the shells have returned.
@@ -758,6 +758,7 @@ public class NutBoss : Enemy
     {
         if (_secondPhaseStun)
         {
+            _secondPhaseStun = false;
             _rotationMode = true;
             InvokeRepeating("MoveCore", 1f, _coreMoveDuration + _coreBetweenMoveDuration);
         }

@@ -53,9 +53,7 @@ public class NutBossShells : MonoBehaviour
         if (_opening)
         {
             _soundController.PlayShellIdleSound();
-            // DOMove takes a world position, so the target is transform.up times the distance from
-            // the world origin, not an offset from the shell.
-            _idleTween = _spriteTransform.DOMove(transform.up * _idleMoveDistance, _idleMoveDuration)
+            _idleTween = _spriteTransform.DOMove(transform.position + transform.up * _idleMoveDistance, _idleMoveDuration)
                 .SetEase(Ease.Linear)
                 .OnComplete(() => IdleMove());
         }

@@ -320,8 +320,8 @@ public class SlimeSpewerLogic : Enemy
         beamDamageCollider.enabled = true;
         yield return new WaitForSeconds(beamChargeDuration);
 
-        // Completion of this rotate tween, not the coroutine, ends the attack, so
-        // StopAllCoroutines does not stop a running sweep.
+        // Completion of this rotate tween, not the coroutine, ends the attack; StopAllCoroutines
+        // does not stop a running sweep, so HandleDeath kills the tween.
         beam
         .DORotate(new Vector3(0, 0, -360), beamShootDuration)
         .OnComplete(() => FireRayAttackFinished());
@@ -417,6 +417,7 @@ public class SlimeSpewerLogic : Enemy
     {
         state = SlimeState.Dead;
         StopAllCoroutines();
+        beam.DOKill();
         CancelInvoke();
         slimeAnim.SetBool(IS_CHARGING, false);
         slimeAnim.speed = 2;

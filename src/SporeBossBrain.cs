@@ -113,15 +113,11 @@ public class SporeBossBrain : MonoBehaviour
         rightCore.ResetCurrentLostHealth();
         midCore.ResetCurrentLostHealth();
 
-        // Reopening the cores sends the closed count back down, then the fight resumes in whatever
-        // phase it was in.
+        // Reopening the cores sends the closed count back down. Phase 1 then resumes; in phase 2
+        // the Phase2 loop started by the phase switch is still running.
         if (phase == 1)
         {
             StartPhase1();
-        }
-        else if (phase == 2)
-        {
-            StartCoroutine(Phase2());
         }
     }
 

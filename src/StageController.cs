@@ -241,7 +241,7 @@ public class StageController : AbstractStageController
 
     public void DelayedStageClear()
     {
-        Invoke(nameof(SendTrain), 5f);
+        Invoke(nameof(StageClear), 5f);
 
     }
     public void ShowRetryMenu()

@@ -184,13 +184,13 @@ public class TrainingTargetManager : MonoBehaviour
         if (poolIndex > -1)
         {
             target = targetPool.GetChild(poolIndex).GetComponent<TrainingTargetHealth>();
-            // A pooled target sits at 0 HP, so adding targetHealth (clamped to maxHP) refills it.
-            target.IncreaseHealth(targetHealth);
 
             target.transform.localPosition = Vector3.zero;
             int randomScaleIndex = UnityEngine.Random.Range(0, targetScaleScores.Length);
             target.transform.localScale = targetScaleScores[randomScaleIndex].scale;
             target.points = targetScaleScores[randomScaleIndex].scoreValue;
+            // A pooled target sits at 0 HP; SetupHealth refills it and shows its new points.
+            target.SetupHealth(targetHealth, targetHealth);
 
             target.gameObject.SetActive(true);
 

@@ -40,7 +40,7 @@ public class Trash : MonoBehaviour
     {
         // The interval shrinks with the square of the speed. A speed of 2 gives 0.25 s.
         float switchTime = 1f / rb.velocity.sqrMagnitude;
-        if(switchThreshold < switchTime) yield return null;
+        if(switchThreshold < switchTime) yield break;
 
         // The post-increment cycles through the sprites in order.
         rbSprite.sprite = sprites[spriteIndex++ % sprites.Length];

@@ -153,7 +153,7 @@ public class WallCanon : MonoBehaviour
         _ballAnimator.SetTrigger("CanonNoDMG");
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         _ball.Kicked -= CancleCanon;
         _ball.BallStopped -= CancleCanon;

@@ -329,6 +329,8 @@ public class BallTests : BallTest
         canon.gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
         Fwd(ball, "LevelElements", hit: canon.WallCollision);
         Frames();
+        ball.gameObject.SetActive(false); // swallowed and released by the large exploder
+        ball.gameObject.SetActive(true);
         ball.Kick(V(12));
         Run(0.5f);
         Assert.Equal(RigidbodyConstraints2D.FreezeAll, ball.RBody.constraints);

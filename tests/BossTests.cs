@@ -85,6 +85,7 @@ public class BossTests : EnemyTest
         Assert.Equal(-4, Rb(bug).velocity.x);
         var before = holes.Select(h => h.State).ToArray();
         Assert.True(Until(() => A(bug).bools.GetValueOrDefault("Crash"), 15));
+        Assert.Equal(12, Rb(bug).velocity.x); // knocked back away from the left wall
         Assert.True(!A(bug).bools["Attack"] && A(bug).firedTriggers.Contains("Charge"));
         Assert.Equal(before.Select(s => (s + 1) % 3), holes.Select(h => h.State));
         Assert.Equal(before.Count(s => s == 2), All<RockScript>().Length);
@@ -136,6 +137,13 @@ public class BossTests : EnemyTest
         EngineHost.Run(0.8f);
         Assert.Equal(MyriapodaState.WALKING, myriapoda.State);
         Assert.Equal(new Vector3(-3, 0), myriapoda.FollowTarget.position);
+        bool Flipped(float dx, float dy)
+        {
+            head.transform.position += new Vector3(dx, dy);
+            EngineHost.Frame();
+            return Get<SpriteRenderer>(body, "spriteRenderer").flipX;
+        }
+        Assert.Equal((false, false, true), (Flipped(-1, 0.5f), Flipped(-1, -0.5f), Flipped(1, 0.5f))); // the body flips only when moving right
 
         part.DecreaseHealth(10, false, true);
         Assert.Equal((MyriapodaState.FOLLOW, PlayerBehaviour.Instance.transform), (myriapoda.State, myriapoda.FollowTarget));
@@ -217,7 +225,7 @@ public class BossTests : EnemyTest
             ("spitDelaySeconds", 0.1f), ("wiggleDuration", 0.1f), ("waitBeforeShoot", 0.1f), ("beam", beam), ("beamChargeDuration", 0.2f), ("beamShootDuration", 0.3f),
             ("beamDamageCollider", beamBox), ("foamPrefab", foam), ("numberOfRays", 2), ("wallMask", Walls));
         var adds = Get<Transform>(spewer, "addsContainer");
-        Main(go, 20, (0.5f, () => spewer.SetPhase(true)), (0f, spewer.HandleDeath));
+        Set(Main(go, 20, (0.5f, () => spewer.SetPhase(true)), (0f, spewer.HandleDeath)), ("isDeathDestory", false));
         var part = Part(go);
 
         Assert.True(Until(() => adds.childCount == 1, 2));
@@ -234,28 +242,33 @@ public class BossTests : EnemyTest
         int spat2 = adds.childCount;
         Assert.True(Until(() => adds.childCount > spat2, 2)); // then a spit again
 
+        Assert.True(Until(() => beamBox.enabled, 3));
+        EngineHost.Run(0.3f); // mid-sweep
         part.DecreaseHealth(10, false, true);
-        EngineHost.Frame();
-        Assert.True(RunFinished && Rewarded && adds.childCount == 0);
+        EngineHost.Run(1.5f);
+        Assert.True(RunFinished && Rewarded && adds.childCount == 0); // the dead boss spits no more
     }
 
     [Fact]
     public void NutDashesToTheWallOpensItsShellsRotatesThemInPhaseTwoAndBreaks()
     {
-        Player(new Vector2(-4, 0));
+        var at = new Vector2(0, 2); // the boss stands off the world origin
+        Player(new Vector2(-4, 2));
         Wall(-6, 0, 1, 13);
         Wall(6, 0, 1, 13);
         Wall(0, -6, 13, 1);
         Wall(0, 6, 13, 1);
-        var go = Body(Vector2.zero, "Nut");
+        var go = Body(at, "Nut");
         var shells = N(4, i =>
         {
             var shell = Mk<NutBossShells>("Shell", null, ("_shellID", i));
+            shell.transform.position = at;
+            Set(shell, ("_spriteTransform", Mk<Transform>("Sprite", shell)));
             shell.gameObject.AddComponent<Rigidbody2D>().gravityScale = 0;
             Mk<Animator>("Anim", shell);
             return shell;
         });
-        var core = Body(Vector2.zero, "Core");
+        var core = Body(at, "Core");
         core.transform.SetParent(go.transform);
         Mk<Transform>("Eye", core.transform);
         Mk<Transform>("Sprite", core.transform);
@@ -270,11 +283,13 @@ public class BossTests : EnemyTest
             ("_shellConnectors", N(4, i => new GameObject().transform)), ("_rayController", rays.transform), ("_deathRemainsCorePool", corePool),
             ("_deathRemainsShellPool", shellPool), ("_levelElementsLayer", Walls), ("_skipIntro", true), ("_waitTillP1Start", 0.2f), ("_attacksTillOpen", 1),
             ("_moveToPlayerDuration", 0.3f), ("_waitAtWallsDuration", 0.2f), ("_moveBackDuration", 0.2f), ("_waitTillNextDash", 0.2f), ("_shellOpenedDuration", 0.3f),
-            ("_shellClosingDuration", 0.3f), ("_waitTillP2Start", 0.2f), ("_coreRandomPositions", new[] { go.transform }), ("_rotationSpeed", 180f),
-            ("_accelerationDuration", 0.1f), ("_dashChargeDuration", 0.2f), ("_openChargeDuration", 0.2f), ("_shellOpeningDuration", 0.2f));
+            ("_shellClosingDuration", 0.3f), ("_waitTillP2Start", 0.2f), ("_coreRandomPositions", new[] { At(1, 3) }), ("_rotationSpeed", 180f),
+            ("_accelerationDuration", 0.1f), ("_dashChargeDuration", 0.2f), ("_openChargeDuration", 0.2f), ("_shellOpeningDuration", 0.2f),
+            ("_initPos", (Vector3)at), ("_closeAgain", true), ("_rotationDuration", 0.5f));
         var main = Main(core, 20, (0.5f, nut.NextPhase), (0f, nut.Death));
         var weakSpot = Part(core, weakness: 1);
         bool Open() => shells.All(s => s.transform.position.magnitude > 5);
+        bool Closed() => shells.All(s => Vector2.Distance(s.transform.position, at) < 0.1f);
 
         EngineHost.Run(0.5f); // charges, then dashes at the wall toward the player
         Assert.True(Until(() => nut.transform.position.x < -4.9f, 1));
@@ -283,7 +298,9 @@ public class BossTests : EnemyTest
         EngineHost.Run(0.5f);
         Assert.Equal(0, nut.transform.position.x, 2);
         Assert.True(Until(Open, 2)); // the shells shoot out to the walls
-        Assert.True(Until(() => shells.All(s => s.transform.position.magnitude < 0.1f), 2)); // and close again
+        Assert.True(Until(Closed, 2)); // and close again
+        var sprite = Get<Transform>(shells[0], "_spriteTransform");
+        Assert.True(Until(() => sprite.position.y > 4, 0.5f)); // the top shell's idle wobble rises 2.1 above it
 
         weakSpot.DecreaseHealth(9, false, true); // 9 + weakness 1
         Assert.Equal(10, Hp(main));
@@ -291,6 +308,12 @@ public class BossTests : EnemyTest
         var before = shells[0].transform.position;
         EngineHost.Run(0.3f);
         Assert.True(Vector3.Distance(before, shells[0].transform.position) > 0.5f && Open()); // rotating along the walls
+        nut.StunMe(0.2f); // a stun in the rotation pauses it
+        EngineHost.Run(0.3f);
+        Assert.True(Until(() => Closed() && core.transform.position == (Vector3)at, 4)); // the rotation ends, the core moves back
+        nut.StunMe(0.2f); // a stun outside the rotation
+        EngineHost.Run(0.5f);
+        Assert.True(Closed());
 
         weakSpot.DecreaseHealth(20, false, true);
         EngineHost.Run(2.9f);
@@ -298,6 +321,18 @@ public class BossTests : EnemyTest
         EngineHost.Run(0.2f);
         Assert.True(RunFinished && Rewarded && corePool.gameObject.activeSelf && shellPool.gameObject.activeSelf);
         Assert.All(shells, s => Assert.False(s.gameObject.activeSelf));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void DeathRemainsSoundOnHittingTheLevelOnlyWhenSetTo(bool sound)
+    {
+        Wall(0, -3, 10, 1);
+        var remain = Mk<BossDeathRemains>("Remain", null, ("playSoundOnCollisionEnter", sound), ("isRandomForcePower", false));
+        var emitter = On<FMODUnity.StudioEventEmitter>(remain.gameObject);
+        EngineHost.Run(1f); // it falls onto the floor
+        Assert.Equal(sound, emitter.IsPlaying());
     }
 
     [Fact]
@@ -344,6 +379,12 @@ public class BossTests : EnemyTest
         left.GetComponent<BossBodyPartHealth>().DecreaseHealth(3, false, true);
         Assert.Equal(2, Get<int>(brain, "phase"));
         Assert.True(Until(() => root.enabled, 4)); // phase 2: the core nearest the player strikes on its own
+        int Strikes() => root.GetComponent<Animator>().firedTriggers.Count(t => t == "StartWiggle");
+        foreach (var c in cores) c.GetComponent<BossBodyPartHealth>().DecreaseHealth(5, false, true);
+        Assert.True(Until(() => cores.All(c => c.IsCoreOpen), 6)); // all closed again: a wave, then they reopen
+        int strikes = Strikes();
+        EngineHost.Run(5f);
+        Assert.Equal(strikes + 2, Strikes()); // still one wave loop: a strike per interval (1 s) and strike (about 1.5 s)
 
         mid.GetComponent<BossBodyPartHealth>().DecreaseHealth(40, false, true);
         EngineHost.Run(1.4f);
@@ -355,6 +396,7 @@ public class BossTests : EnemyTest
     [Fact]
     public void LargeExploderSendsItsExplodersInhalesTheBallsFiresLasersInPhaseTwoAndFalls()
     {
+        Difficulty(0, 0, 10, 2); // cooldowns 20% shorter
         Player(new Vector2(-6, 0));
         var ball = Ball(new Vector2(4, 0), Vector2.zero);
         Set(Stage, ("ballInstances", new[] { ball }));
@@ -384,6 +426,7 @@ public class BossTests : EnemyTest
         EngineHost.Frame();
 
         brain.Activate(); // the arena trigger
+        Assert.Equal(0.08f, Get<float>(go.GetComponent<LargeExploderLaser>(), "timeBetweenShots"), 4); // 0.1 s between laser shots, less 20%
         Assert.True(Until(() => adds.Count(a => a.gameObject.activeSelf) == 2, 1));
         Assert.All(adds.Where(a => a.gameObject.activeSelf), a => Assert.Contains(a.transform.position, holes.Select(h => h.position)));
         Assert.True(Until(() => adds.Any(a => A(a).firedTriggers.Contains("Idle")), 1)); // exploded

@@ -302,8 +302,10 @@ public class ChallengeTests : GameTest
         Kick(new Vector2(2, low.transform.position.y), new Vector2(20, 0));
         Assert.False(low.gameObject.activeSelf);
         Assert.Equal("250", scoreText.text);
+        Set(manager, ("targetScaleScores", new[] { Serialized("TargetScaleScore", ("scale", Vector2.one), ("scoreValue", 400)) })); // the next size drawn
         EngineHost.Run(1f);
         Assert.True(low.gameObject.activeSelf); // back from the pool
+        Assert.Equal("400", EngineHost.GetField<TMP_Text>(low, "pointText").text); // showing its new points
 
         manager.ToggleTraining();
         Assert.Equal(250, stopped);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AlvoLio.Tools;
 using Cinemachine;
+using FMODUnity;
 using ScriptableObjectEvent;
 using TMPro;
 using UnityEditor.Events;
@@ -129,6 +130,44 @@ public class FeedbackAndLevelTests : HubTest
         EngineHost.Run(0.5f);
         Assert.True(blown.RBody.velocity.x > 0 && blown.transform.position.x > 32);
         Assert.Equal(new Collider2D[] { blown.GetComponent<Collider2D>() }, seen);
+    }
+
+    [Fact]
+    public void KickedTrashSwitchesItsSpriteOnlyWhileFast()
+    {
+        var trash = Body(Vector2.zero, "Trash");
+        var sprite = trash.GetComponent<SpriteRenderer>();
+        var script = On<Trash>(trash, ("rb", Rb(trash.transform)), ("rbSprite", sprite), ("sprites", new[] { new Sprite(), new Sprite(), new Sprite() }), ("velocityFactor", 1f));
+        Collider2D Hitter(float speed)
+        {
+            var hitter = Body(new Vector2(0, 20), "Hitter");
+            Rb(hitter.transform).velocity = new Vector2(speed, 0);
+            return hitter.GetComponent<Collider2D>();
+        }
+        EngineHost.Frame();
+        var first = sprite.sprite;
+        script.AddVelocity(Hitter(4)); // a sprite every 1/16 s
+        Assert.True(Until(() => sprite.sprite != first, 0.5f));
+        script.AddVelocity(Hitter(0.5f)); // 4 s a sprite, past the 1 s threshold: it stops switching
+        var shown = sprite.sprite;
+        EngineHost.Run(5f);
+        Assert.Same(shown, sprite.sprite);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void EventToPlayerAngleOfAnObjectFlyingStraightAwayIs180(bool useRigidbody)
+    {
+        var shot = Body(new Vector2(2, 0), "Shot");
+        Rb(shot.transform).velocity = new Vector2(-3, 0);
+        var emitter = On<StudioEventEmitter>(shot);
+        emitter.Play();
+        On<FMODEventToPlayerAngle>(shot, ("studioEventEmitters", new List<StudioEventEmitter> { emitter }), ("_useRigidbody", useRigidbody));
+        EngineHost.Frames(3); // it flies before the player is there
+        Player(new Vector2(4, 0));
+        EngineHost.Frame();
+        Assert.Equal(180, emitter.EventInstance.rec.Parameters["Event_Player_Angle"], 1);
     }
 
     [Fact]

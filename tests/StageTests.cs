@@ -250,13 +250,17 @@ public class StageTests : StageTest
     [Fact]
     public void ClearedStageBringsTheTrainAndLeavingSavesTheRun()
     {
-        PlayStage(s => Set(s.AddComponent<TargetKillCondition>(), ("targetsToKill", 1)), money: 4);
+        PlayStage(sceneContent: () => Add<MusicStarter>(), money: 4);
         drops.CoinDrop(new Vector3(-5, 0, 0), 2);
         drops.ItemDrop(new Vector3(8, 0, 0));
 
-        UnityEngine.Object.FindObjectOfType<TargetKillCondition>().Killed();
+        stage.DelayedStageClear(); // the stage clears five seconds later
+        EngineHost.Run(4.9f);
+        Assert.False(RunSave.GetData<BoolType>("Game", "GameRunState", "Stage Finished").Value);
+        EngineHost.Run(0.2f);
         Assert.True(RunSave.GetData<BoolType>("Game", "GameRunState", "Stage Finished").Value);
         Assert.True(train.gameObject.activeSelf);
+        Assert.Equal(1f, RuntimeManager.GlobalParameters["Is_Stage_Clear"]);
         BoardTrain();
 
         Assert.Contains("BetweenStages", EngineHost.LoadedScenes);
@@ -264,6 +268,12 @@ public class StageTests : StageTest
         Assert.Equal(6, saved.GetData<IntType>("Game", "Inventory", "Money").Value);
         Assert.Equal(1, saved.GetData<IntType>("Game", "Inventory", "NewItemsCount").Value);
         Assert.False(saved.GetData<BoolType>("Game", "GameRunState", "NextStageCreated").Value);
+
+        // The left stage's music no longer hears stage clears: a later shop is not marked as cleared.
+        Add<MusicStarter>(("_stagetype", GameStates.Stagetype.Shop));
+        EngineHost.Frame();
+        AbstractStageController.OnStageCleared?.Invoke();
+        Assert.Equal(0f, RuntimeManager.GlobalParameters["Is_Stage_Clear"]);
     }
 
     [Theory]

@@ -52,7 +52,7 @@ namespace Boss.Myriapoda
                     _lastPosition = position;
 
                     // Flip sprite
-                    spriteRenderer.flipX = (angle > 0);
+                    spriteRenderer.flipX = delta.x > 0;
                     // The sprite child keeps world rotation zero and is only flipped, so the art
                     // stays upright while the parent turns.
                     spriteRenderer.transform.rotation = Quaternion.identity;
