@@ -16,12 +16,15 @@ public class AccelerationField : MonoBehaviour
     {
         this.speedMultiplier = speedMultiplier;
         this.activeDuration = activeDuration;
+        if (!isActiveAndEnabled) return;
+        CancelInvoke("DisableObject");
+        Invoke("DisableObject", activeDuration);
     }
 
     private void OnEnable()
     {
         currentUseAmount = 0;
-        // The duration is read only here, so Init must run before the object is enabled.
+        // A field instantiated active gets here before Init, which then schedules the end again.
         Invoke("DisableObject", activeDuration);
     }
 

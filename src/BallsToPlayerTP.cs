@@ -81,13 +81,9 @@ public class BallsToPlayerTP : CharChip
             Ball ball = ballInstances[i];
             Rigidbody2D rb = ball.GetComponentInChildren<Rigidbody2D>();
 
-            // This returns from the whole loop, so a ball without gravity, kinematic or disabled
-            // also stops checking every later ball this frame.
-            if (rb.gravityScale == 0 || rb.isKinematic || !ball.enabled) { return; }
+            if (rb.gravityScale == 0 || rb.isKinematic || !ball.enabled) { continue; }
 
-            // Unlike the pull chip this uses the real distance, so sqrMinDistance is compared as a
-            // plain length here.
-            float distance = Vector2.Distance(_player.transform.position, ball.transform.position);
+            float distance = (_player.transform.position - ball.transform.position).sqrMagnitude;
 
             if (rb.velocity.sqrMagnitude < sqrMinVelocity && sqrMinDistance < distance && isChecking[i] == false)
             {
@@ -113,7 +109,7 @@ public class BallsToPlayerTP : CharChip
         }
         
 
-        float distance = Vector2.Distance(_player.transform.position, ball.transform.position);
+        float distance = (_player.transform.position - ball.transform.position).sqrMagnitude;
 
         if (rb.velocity.sqrMagnitude < sqrMinVelocity && sqrMinDistance < distance)
         {

@@ -82,11 +82,10 @@ public class BiotopeNoHitObserver : AchievementObserver
         SteamUserStats.GetStat($"stat_{AchievementEntry}", out int currentValue);
         SteamUserStats.GetAchievementProgressLimits(AchievementEntry, out int min, out int goalValue);
         
-        // Same rule checked against the Steam stat; it resets the local progress here, not the
-        // Steam stat.
+        // Same rule checked against the Steam stat, which it resets.
         if (DataBoxTools.GetCurrentStageX(runSave) == goalValue - 1 && currentValue + 1 < goalValue)
         {
-            ResetProgress();
+            ResetSteamProgress();
             return;
         }
         

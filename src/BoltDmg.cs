@@ -180,7 +180,7 @@ public class BoltDmg : MonoBehaviour
 
         // Each enemy hit slows the ball to 80 percent.
         ball.RBody.velocity *= 0.8f;
-        health.DecreaseHealth(ball.CalculateCritDamage(damage, out bool isCrit), true);
+        health.DecreaseHealth(ball.CalculateCritDamage(damage, out bool isCrit), isCrit, true);
     }
 
     private void OnLeaveDmgMode()

@@ -61,12 +61,9 @@ public class BreakableTile : Health
     {
         //no increase 
     }
-    /// <summary>
-    /// This overload never plays hit effects, whatever hitEffects is set to.
-    /// </summary>
     public override void DecreaseHealth(int value, bool hitEffects = true)
     {
-        DecreaseHealth(value, false, false);
+        DecreaseHealth(value, false, hitEffects);
     }
     public override void DecreaseHealth(int value, Vector3 direction, float power, bool hitEffects = true)
     {        

@@ -159,11 +159,11 @@ public class BulletDmg : MonoBehaviour
         {
             _bulletRicochetSound.Play();
             ball.SetVelocity(new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f)) * afterExplosionSpeed);
-            health.DecreaseHealth(ball.CalculateCritDamage(currentDmg, out bool isCrit), isCrit);
+            health.DecreaseHealth(ball.CalculateCritDamage(currentDmg, out bool isCrit), isCrit, true);
             return;
         }
 
-        health.DecreaseHealth(ball.CalculateCritDamage(currentDmg, out bool isCrit1), isCrit1);
+        health.DecreaseHealth(ball.CalculateCritDamage(currentDmg, out bool isCrit1), isCrit1, true);
         currentDmg -= 10;
     }
 

@@ -23,6 +23,7 @@ public class Charge : Ball
     Vector2 currentChargedVelocity;
     bool chargeMode;
     bool dmgMode;
+    Coroutine chargeTimer;
 
     #region Sound 
     [Header("Sound")] 
@@ -81,7 +82,7 @@ public class Charge : Ball
             dirParticles.Play();
             ballAnimator.SetTrigger("DMG");
             chargeMode = true;
-            StartCoroutine(StartTimer(chargeTime));
+            chargeTimer = StartCoroutine(StartTimer(chargeTime));
         }
     }
 
@@ -113,10 +114,12 @@ public class Charge : Ball
         SetVelocity(velocity);
         BallStopped?.Invoke();
 
-        // Stopping mid-charge cancels it and drops the stored velocity, but the timer coroutine
-        // keeps running.
+        // Stopping mid-charge cancels it, its timer and the stored velocity.
         if (chargeMode)
         {
+            StopCoroutine(chargeTimer);
+            _chargeSound.Stop();
+            kickCount = 0;
             RBody.constraints = RigidbodyConstraints2D.None;
             dirParticles.Stop();
             chargeMode = false;

@@ -22,8 +22,8 @@ public class DropBehaviour : MonoBehaviour
 
     private void Awake()
     {
-        // The color captured here is overwritten by the spawner with the splat color at creation,
-        // and restored on every reuse.
+        // The color captured here is overwritten by the spawner with the splat color each time the
+        // splat is taken from the pool.
         _originColor = spriteRenderer.color;
     }
 

@@ -365,6 +365,7 @@ public class GumMachine : MonoBehaviour
         {
             Debug.Log("Not enough GumCoins!");
             RuntimeManager.PlayOneShot(s_deniedSound, transform.position);
+            canTriggerBuy = true;
         }
     }
 

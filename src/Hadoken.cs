@@ -163,7 +163,8 @@ public class Hadoken : BallChip
             StartSounds();
             sp.enabled = true;
             // Adds exactly 100 so ResetCritChance can remove the same amount.
-            MyBall.CritChance += 100;
+            if (!hMode)
+                MyBall.CritChance += 100;
             hMode = true;
             sequenceState = 0;
             AcivateArrowa(sequenceState, true);

@@ -81,9 +81,9 @@ public class InventoryInputHandler : MonoBehaviour
             if (canOpenInsertWindow || (!canOpenInsertWindow && !InsertWindow.instance.GetOpen()))
             {
                 mergableItem = InventoryController.instance.FindMergable(selectedItem);
-                // No merge is offered when the search returns the selected item itself, or when
-                // its rarity is 4.
-                ButtonSuggestionHandler.instance.ActivateQuickMerge(mergableItem != selectedItem && selectedItem.Rarity != 4);
+                // No merge is offered when the search returns no item or the selected item itself,
+                // or when its rarity is 4.
+                ButtonSuggestionHandler.instance.ActivateQuickMerge(mergableItem != null && mergableItem != selectedItem && selectedItem.Rarity != 4);
 
                 if (!itemOnMove)
                 {
@@ -228,7 +228,7 @@ public class InventoryInputHandler : MonoBehaviour
             // state.
             InsertWindow.instance.SetWindow(false);
             CancelMovement();
-            if (selectedItem != null && selectedItem.Rarity != 4 && mergableItem != selectedItem && !InsertWindow.instance.GetOpen())
+            if (selectedItem != null && selectedItem.Rarity != 4 && mergableItem != null && mergableItem != selectedItem && !InsertWindow.instance.GetOpen())
             {
                 // The item is unequipped before it is placed on its merge partner.
                 selectedItem.UnEquip();

@@ -13,9 +13,10 @@ public class NoWallCritUp : BallChip
 
     private int defaultCritChance;
     /// <summary>
-    /// cMode keeps the bonus from being removed twice, or without having been added.
+    /// cMode keeps the bonus from being added or removed twice, or removed without having been added.
     /// </summary>
     private bool cMode;
+    private int addedCrit;
 
     public override void Setup()
     {
@@ -40,7 +41,6 @@ public class NoWallCritUp : BallChip
 
     private void OnKicked()
     {
-        // Repeated kicks add the bonus again each time, while the removal takes it off only once.
         HandleCritChance(true);
     }
 
@@ -66,9 +66,12 @@ public class NoWallCritUp : BallChip
     {
         if (isActive)
         {
+            if (!cMode)
+            {
+                addedCrit = Mathf.Min(MyBall.CritChance + AdditionalCrit, 100) - MyBall.CritChance;
+                MyBall.CritChance += addedCrit;
+            }
             cMode = true;
-            // Capped at 100, so removal can leave the crit chance lower than before the kick.
-            MyBall.CritChance = Mathf.Min(MyBall.CritChance + AdditionalCrit, 100);
             particleSystem.Play();
             return;
         }
@@ -76,7 +79,7 @@ public class NoWallCritUp : BallChip
         if (cMode)
         {
             cMode = false;
-            MyBall.CritChance -= AdditionalCrit;
+            MyBall.CritChance -= addedCrit;
             particleSystem.Stop();
             particleSystem.Clear();
         }

@@ -43,9 +43,6 @@ public class ParticleSplatterSpawner : MonoBehaviour
         var go = Instantiate(splatPrefab, Vector3.zero, Quaternion.Euler(0, 0, Random.Range(0f, 360f)), container);
         var particle = go.GetComponent<DropBehaviour>();
         go.GetComponent<SpriteRenderer>().sprite = dropSprites[Random.Range(0, dropSprites.Length)];
-        // The color is taken when the instance is created, so reused splats keep the color of the
-        // hit that first created them.
-        go.GetComponent<DropBehaviour>()._originColor = currentSplatColor;
         particle.Pool = Pool;
         return particle;
     }
@@ -62,6 +59,7 @@ public class ParticleSplatterSpawner : MonoBehaviour
 
     void OnTakeFromPool(DropBehaviour obj)
     {
+        obj._originColor = currentSplatColor;
         obj.gameObject.SetActive(true);
     }
 

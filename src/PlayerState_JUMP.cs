@@ -79,9 +79,9 @@ public class PlayerState_JUMP : PlayerStateBase
 
     private void ApplyJump()
     {
-        // JumpCount is reset to 0 in RUN, so with MaxJumps 1 this allows two jumps, counts 0 and
-        // 1.
-        if (Parent.JumpCount <= Parent.Stats.MaxJumps.Value)
+        // JumpCount is reset to 0 in IDLE and RUN, so with MaxJumps 2 this allows two jumps,
+        // counts 0 and 1.
+        if (Parent.JumpCount < Parent.Stats.MaxJumps.Value)
         {
             Parent.AnimationHandler.PlayerAnimator.SetTrigger(PlayerAnimationHandler.JUMP);
             Vector2 velocity = Parent.Body.velocity;

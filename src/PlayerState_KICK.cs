@@ -70,6 +70,7 @@ public class PlayerState_KICK : PlayerStateBase
         }
         else if (Parent.PlayerDodge)
         {
+            StopAllCoroutines();
             MakeTransition(PlayerStateTransition.START_DODGE);
         }
         else

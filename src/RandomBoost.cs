@@ -53,11 +53,9 @@ public class RandomBoost : BallChip
         particleSystem.Play();
     }
 
-    /// <summary>
-    /// Kicking twice without a cancel stacks a second repeating boost.
-    /// </summary>
     void StartBoosting()
     {
+        CancelInvoke(nameof(Boost));
         InvokeRepeating(nameof(Boost), boostTime, boostTime);
     }
 

@@ -33,10 +33,8 @@ public class ShieldChip : CharChip
 
         playerRB = this._player.GetComponent<Rigidbody2D>();
 
-        // The shield starts charged, and a second recharge is also scheduled for after the
-        // cooldown.
+        // The shield starts charged.
         ShieldRecharge();
-        Invoke("ShieldRecharge", rechargeTimer);
     }
 
     /// <summary>

@@ -423,11 +423,11 @@ public class ShopHandler : MonoBehaviour
             switch(item.Value){
                 case ItemEnum.Ball:
                     table = DataTable_KEYS.Balls.TableName;
-                    // Stops the whole cleanup, not just this item, while only one ball is left, so
-                    // the last ball is never removed.
+                    // Skips only this ball while it is the only one left, so the last ball is never
+                    // removed.
                     if(runSave.GetEntriesFromTable(DataTable_KEYS.Balls.TableName).Count == 1)
                     {
-                        return;
+                        continue;
                     }
                     // The chips copied onto the unsold ball go with it.
                     foreach (string chipId in runSave.GetData<StringListType>(table, item.Key, DataTable_KEYS.Balls.Ball._BallChip).Value)

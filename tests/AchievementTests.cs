@@ -142,6 +142,8 @@ public class AchievementTests : HubTest
     public void BiotopeNoHitCountsStagesLeftUnhitAndResets(int progress, int stageX, bool hit, int expected)
     {
         DataBoxTools.GetAchievementCurrentProgress(GameSave, "BiotopeNoHit").Value = progress;
+        SteamManager.SetInitializedForTests(true);
+        (SteamUserStats.ProgressLimits["BiotopeNoHit"], SteamUserStats.Stats["stat_BiotopeNoHit"]) = ((0, 4), progress); // Steam's count follows the same rule
         RunSave.AddData(DataTable_KEYS.Game.TableName, DataTable_KEYS.Game.GameRunState.EntryName, DataTable_KEYS.Game.GameRunState._CurrentStageX, new IntType(stageX));
         var player = hit ? Player(Vector2.zero) : null;
         Observe<BiotopeNoHitObserver>("BiotopeNoHit", ("gameSave", GameSave), ("runSave", RunSave));
@@ -149,7 +151,7 @@ public class AchievementTests : HubTest
         if (hit) player.GetComponent<PlayerHealth>().DecreaseHealth(1);
         Stage.LeaveStageCallback?.Invoke();
 
-        Assert.Equal(expected, Progress("BiotopeNoHit"));
+        Assert.Equal((expected, expected), (Progress("BiotopeNoHit"), SteamUserStats.Stats["stat_BiotopeNoHit"]));
         Assert.Equal(expected == 4, Unlocked("BiotopeNoHit"));
     }
 

@@ -140,12 +140,15 @@ public class BallChipTests : BallTest
         prefab.AddComponent<SpriteRenderer>();
         Chip(ball, "", Put<Hadoken>(prefab, ball, ("timerLength", 1f)));
         var move = Get<PlayerInputAsset>(player.Input, "_playerInputAsset").Player.Move;
-        foreach (var direction in new[] { V(0, -1), V(0.7f, -0.5f), V(1) })
+        for (int kick = 0; kick < 2; kick++) // the second while the first is live
         {
-            move.SetValue(direction);
-            Frames();
+            foreach (var direction in new[] { V(0, -1), V(0.7f, -0.5f), V(1) })
+            {
+                move.SetValue(direction);
+                Frames();
+            }
+            ball.Kick(V(12));
         }
-        ball.Kick(V(12));
         Run(0.8f);
         Assert.Equal((6, 0), (Hp(enemy), ball.CritChance));
     }
@@ -165,13 +168,15 @@ public class BallChipTests : BallTest
     {
         Pl();
         var enemy = E(2);
-        Chipped<NoWallCritUp>(out var ball, "chance=100");
+        Chipped<NoWallCritUp>(out var ball, "chance=50");
+        ball.CritChance = 60;
         ball.Kick(V(12));
+        ball.Kick(V(12)); // adds nothing more
         Assert.Equal(100, ball.CritChance);
         Run(0.5f);
         Assert.Equal(6, Hp(enemy));
         ball.StopBall(Vector2.zero);
-        Assert.Equal(0, ball.CritChance);
+        Assert.Equal(60, ball.CritChance); // takes back the 40 the cap let in
     }
 
     [Fact]
@@ -190,6 +195,8 @@ public class BallChipTests : BallTest
     {
         Chipped<RandomBoost>(out var ball, "damage=3 amount=20");
         ball.Kick(V(10));
+        Run(0.25f);
+        ball.Kick(V(10)); // restarts the boost timer
         Run(0.55f);
         Assert.Equal(12f, ball.RBody.velocity.magnitude, 3);
         var at = (Vector2)ball.transform.position + ball.RBody.velocity.normalized * 2;

@@ -230,6 +230,19 @@ public class BallTests : BallTest
         Assert.Equal((0f, RigidbodyConstraints2D.FreezeAll), (ball.RBody.velocity.x, ball.RBody.constraints));
         Run(2.1f);
         Assert.Equal((12f, true), (ball.RBody.velocity.x, ball._dmgMode)); // 2 x (4 + 50 %)
+        ball.StopBall(Vector2.zero);
+        Frames();
+        ball.Kick(V(4));
+        Run(0.5f);
+        ball.StopBall(Vector2.zero); // cancels that charge with its timer and sound
+        Assert.False(Get<FMODUnity.StudioEventEmitter>(ball, "_chargeSound").IsPlaying());
+        Run(0.5f);
+        ball.Kick(V(4));
+        ball.Kick(V(4));
+        Run(1.1f);
+        Assert.Equal((0f, RigidbodyConstraints2D.FreezeAll), (ball.RBody.velocity.x, ball.RBody.constraints));
+        Run(1f);
+        Assert.Equal(12f, ball.RBody.velocity.x); // fired 2 s after its own first kick
     }
 
     [Fact]
@@ -267,21 +280,23 @@ public class BallTests : BallTest
     [Fact]
     public void BoltHoversUntilKickedAndItsFirstHitDealsTheEffectDamage()
     {
-        var (first, second) = (E(2), E(4));
+        var (first, second) = (E(2, 0, 20), E(4, 0, 20));
         var ball = B<Ball>("effect=5", dmg: false, sound: typeof(FMODBoltBallSoundController));
         P<BoltDmg>(ball);
         Frames();
         Assert.Contains("Hover", ball.ballAnimator.firedTriggers);
+        ball.CritChance = 100;
         ball.Kick(V(12));
         Run(0.6f);
-        Assert.Equal((5, 8, true), (Hp(first), Hp(second), ball.unstoppable));
+        Assert.Equal((10, 16, true), (Hp(first), Hp(second), ball.unstoppable)); // 5 and 2, doubled
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<DmgTextPunch>(true)); // shown as crits
     }
 
     [Fact]
     public void BulletRecoilsThePlayerOnItsShotAndSpendsItsDamageOnHits()
     {
         var player = Player(V(-3));
-        var enemy = E(3, 0, 40);
+        var enemy = E(3, 0, 60);
         var ball = B<Ball>(dmg: false);
         ball.Stats.Dmg = 25;
         var shell = new GameObject("Shell");
@@ -290,12 +305,14 @@ public class BallTests : BallTest
         EngineHost.MakePrefab(shell);
         P<BulletDmg>(ball, ("shellPrefab", shell), ("knockbackPower", 5f), ("speedMultiplier", 2f));
         Frames();
+        ball.CritChance = 100;
         ball.Kick(V(6));
         Run(0.1f);
         Assert.Equal((12f, -5f), (ball.RBody.velocity.x, player.Body.velocity.x));
         Assert.Single(UnityEngine.Object.FindObjectsOfType<SpriteRenderer>(), s => s.name == "Shell(Clone)");
         Run(0.5f);
-        Assert.Equal(15, Hp(enemy)); // all 25 on the first hit, which spends 10 of them
+        Assert.Equal(10, Hp(enemy)); // all 25, doubled by the crit, on the first hit, which spends 10 of them
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<DmgTextPunch>(true)); // shown as a crit
     }
 
     [Fact]

@@ -188,9 +188,9 @@ public class ChallengeTests : GameTest
         Assert.Equal(new[] { 0.5f, 0.5f, 0.5f }, shares); // 2 damage of 4 HP each
         Assert.All(tiles, t => Assert.True(t.IsAlive));
         Assert.False(Cleared);
-        tiles[0].DecreaseHealth(1); // damage from elsewhere plays no hit effects
+        tiles[0].DecreaseHealth(1); // damage from elsewhere plays the hit effects too
         Assert.Equal(0.25f, shares.Last());
-        Assert.Equal(0f, Object.FindObjectOfType<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain);
+        Assert.Equal(6f, Object.FindObjectOfType<CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain);
 
         Kick(new Vector2(7, 3.5f), new Vector2(-20, 0));
         Assert.All(tiles, t => Assert.True(t == null));

@@ -30,13 +30,15 @@ public class CharChipTests : BallTest
         field.AddComponent<CircleCollider2D>().isTrigger = true;
         Put<AccelerationField>(field, null);
         EngineHost.MakePrefab(field);
-        Equip<AccelerationFieldChip>(p, "velocity=50 duration=2", ("accelerationFieldPrefab", field));
+        Equip<AccelerationFieldChip>(p, "velocity=50 duration=4", ("accelerationFieldPrefab", field));
         var ball = StageBall(-1);
         Frames();
         p.InvokeJump(true);
         ball.Kick(V(-6));
         Run(0.3f);
         Assert.Equal(-9f, ball.RBody.velocity.x, 3);
+        Run(2f);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<AccelerationField>()); // lasts the chip's 4 s, not the prefab's 2
     }
 
     [Fact]
@@ -70,7 +72,8 @@ public class CharChipTests : BallTest
     public void BallsToPlayerTpReplacesThePullAndTeleportsAStuckBall()
     {
         var (p, _, _) = Pl();
-        var ball = StageBall(5);
+        var ball = B("", -4.6f); // 1.6 away: squared 2.56, past the squared minimum of 2
+        Set(Stage, ("ballInstances", new[] { B("", 5), ball })); // the first, with no gravity, is skipped
         var body = ball.GetComponent<Rigidbody2D>();
         (body.gravityScale, body.constraints) = (1, RigidbodyConstraints2D.FreezePositionY); // lying on the ground
         var pull = Equip<BallsToPlayer>(p, "");
@@ -209,9 +212,12 @@ public class CharChipTests : BallTest
         Run(0.6f);
         p.Health.DecreaseHealth(1, false);
         Assert.Equal(4, p.Health.CurrentHP.Value);
-        Run(2.2f);
+        Run(0.6f); // the blink is over, the cooldown after it is not
         p.Health.DecreaseHealth(1, false);
-        Assert.Equal(4, p.Health.CurrentHP.Value);
+        Assert.Equal(3, p.Health.CurrentHP.Value);
+        Run(1f);
+        p.Health.DecreaseHealth(1, false);
+        Assert.Equal(3, p.Health.CurrentHP.Value);
     }
 
     [Fact]

@@ -47,6 +47,27 @@ public class FeedbackAndLevelTests : HubTest
     }
 
     [Fact]
+    public void ASplatTakenAgainFromThePoolHasTheColourOfTheNewHit()
+    {
+        var spawner = Find<ParticleSplatterSpawner>();
+        var drop = new GameObject("Drop");
+        Set(drop.AddComponent<DropBehaviour>(), ("spriteRenderer", drop.AddComponent<SpriteRenderer>()));
+        EngineHost.MakePrefab(drop);
+        Set(spawner, ("dropSprites", new[] { new Sprite() }), ("splatPrefab", drop));
+        var ground = new GameObject("Ground");
+        spawner.GetComponent<ParticleSystem>().collisionEvents[ground] = new List<ParticleCollisionEvent> { new ParticleCollisionEvent(Vector3.zero) };
+        EngineHost.Frame();
+        foreach (var colour in new[] { Color.red, Color.green })
+        {
+            spawner.currentSplatColor = colour;
+            spawner.gameObject.SendMessage("OnParticleCollision", ground, SendMessageOptions.RequireReceiver);
+            Assert.Equal(colour, Find<DropBehaviour>().GetComponent<SpriteRenderer>().color);
+            EngineHost.Run(5.1f); // faded out and back in the pool
+        }
+        Assert.Single(Object.FindObjectsOfType<DropBehaviour>(true));
+    }
+
+    [Fact]
     public void StatusMarkersFollowThePlayerForTheirTime()
     {
         var player = Player(Vector2.zero);

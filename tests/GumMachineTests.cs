@@ -152,12 +152,14 @@ public class GumMachineTests : HubTest
         BuildGumMachine(coins: 3);
         EngineHost.Run(1.5f);
         PullLever();
+        PullLever(); // refused the same way, and its machine noise stops
 
         Assert.Equal(3, DataBoxTools.GetGumCoins(GameSave).Value);
         Assert.Equal(new[] { "b_heavy" }, Locked(GameSave, "Balls"));
         Assert.Equal(new[] { "bc_speed" }, Locked(GameSave, "BallChips"));
         Assert.Equal(new[] { "c_bonuslife" }, Locked(GameSave, "CharChips"));
-        Assert.Contains("Log: Not enough GumCoins!", Debug.Messages);
+        Assert.Equal(2, Debug.Messages.Count(m => m == "Log: Not enough GumCoins!"));
+        Assert.False(EngineHost.GetField<StudioEventEmitter>(Machine, "e_machineNoise").IsPlaying());
     }
 
     [Theory]

@@ -318,6 +318,8 @@ public class InventoryTests : InventorySceneTest
     {
         NewRun();
         string a = NewItem(ItemEnum.BallChip, "bc_speed"), b = NewItem(ItemEnum.BallChip, "bc_speed"), chip = NewItem(ItemEnum.CharacterChip, "c_health");
+        RunSave.GetData<BoolType>("Chips", chip, "IsMergable").Value = false;
+        RunSave.SaveDatabase();
         OpenInventory();
         string ball = CharacterList("Balls")[0], ballChip = BallChips(ball)[0];
         int health = CharacterStat("MaxHealth").Value;
@@ -335,6 +337,10 @@ public class InventoryTests : InventorySceneTest
         Assert.Same(Chips.Slots[1], Item(chip).InventorySlot);
         Assert.Empty(InventoryList("Storage"));
         Assert.Equal(health + 1, CharacterStat("MaxHealth").Value);
+        Press(Item(chip).InventorySlot, Handler.QuickMergeButton); // it cannot merge: it stays equipped
+        EngineHost.Frames(30);
+        Assert.Equal((Chips.Slots[1], health + 1), (Item(chip).InventorySlot, CharacterStat("MaxHealth").Value));
+        Assert.False(EngineHost.GetField<ControlTipp>(ButtonSuggestionHandler.instance, "quickmerge").gameObject.activeSelf); // nor is it offered
 
         Press(Item(chip).InventorySlot, Handler.RemoveButton);
         EngineHost.Frames(30);

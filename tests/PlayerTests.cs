@@ -198,6 +198,9 @@ public class PlayerTests : GameTest
         Assert.Equal((1, 2), (EngineHost.GetField<ParticleSystem>(dust, "jumpParticle").playCount, EngineHost.GetField<ParticleSystem>(dust, "landParticle").playCount)); // the first ground check counts as a landing
         Assert.Equal((4f, 1f), (RuntimeManager.GlobalParameters["Player_Movement_State"], RuntimeManager.GlobalParameters["Player_Is_Grounded"]));
         Assert.InRange(player.transform.position.y, 0.2f, 0.55f);
+
+        for (int i = 0; i < 4; i++) { keys.Jump.Press(); EngineHost.Frames(2); keys.Jump.Release(); EngineHost.Frames(2); }
+        Assert.Equal(2, player.JumpCount); // MaxJumps 2: one jump and one air jump
     }
 
     [Fact]
@@ -236,6 +239,16 @@ public class PlayerTests : GameTest
         EngineHost.Run(0.4f);
         Assert.Equal(PlayerStateID.IDLE, State);
         Assert.False(player.PlayerDodge);
+
+        EngineHost.Run(0.2f); // hittable again
+        keys.Move.SetValue(new Vector2(1, 0));
+        keys.Attack.Press();
+        keys.Attack.Release();
+        EngineHost.Frames(3);
+        Assert.Equal(PlayerStateID.KICK, State);
+        player.Health.DecreaseHealth(1, Vector3.zero, 0);
+        EngineHost.Run(0.2f); // past the kick's end, within the dodge
+        Assert.Equal((PlayerStateID.DODGE, 5), (State, player.Health.CurrentHP.Value));
     }
 
     [Fact]

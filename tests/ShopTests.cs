@@ -105,8 +105,10 @@ public class ShopTests : InventorySceneTest
         Assert.Equal(offered, machines.Select(Id));
     }
 
-    [Fact]
-    public void LeavingTheShopDeletesEveryUnsoldItem()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)] // then the last unsold ball stays, as the run's only ball, but the items after it go
+    public void LeavingTheShopDeletesEveryUnsoldItem(bool runBallRemoved)
     {
         Random.InitState(2);
         OpenShop(100);
@@ -116,14 +118,18 @@ public class ShopTests : InventorySceneTest
         var unsold = first.Skip(1).Concat(machines.Select(Id)).ToArray();
         var kept = InventoryList("NewItems").Single();
         int keptEntries = 1 + (kept.itemEnum == ItemEnum.Ball ? BallChips(kept.Id).Count : 0);
+        if (runBallRemoved) RunSave.RemoveEntry("Balls", CharacterList("Balls")[0]);
 
         stage.LeaveStage();
 
         var run = SavedRun();
         var tables = new[] { "Balls", "BallChips", "Chips" };
+        var unsoldLeft = tables.SelectMany(t => run.GetEntriesFromTable(t).Keys).Intersect(unsold);
         Assert.True(run.EntryExists(TableOf(kept.itemEnum), first[0]));
-        Assert.All(tables, t => Assert.Empty(run.GetEntriesFromTable(t).Keys.Intersect(unsold)));
-        Assert.Equal(3 + keptEntries, tables.Sum(t => run.GetEntriesFromTable(t).Count));
+        if (runBallRemoved)
+            Assert.Equal(new[] { Assert.Single(run.GetEntriesFromTable("Balls").Keys) }, unsoldLeft);
+        else
+            Assert.Equal((0, 3 + keptEntries), (unsoldLeft.Count(), tables.Sum(t => run.GetEntriesFromTable(t).Count)));
     }
 
     [Fact]
