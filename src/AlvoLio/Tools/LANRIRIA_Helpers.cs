@@ -30,8 +30,11 @@ namespace AlvoLio.Tools
         /// <returns> Coroutine </returns>
         public static IEnumerator CoroutineRepeat(System.Action call, float repeat)
         {
-            call.Invoke();
-            yield return GetWait(repeat);
+            while (true)
+            {
+                call.Invoke();
+                yield return GetWait(repeat);
+            }
         }
 
     }
