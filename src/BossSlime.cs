@@ -444,6 +444,8 @@ public class BossSlime : Enemy
     {
         State = SlimeState.Stunned;
         _anim.speed = 0f;
+        _gpSequence.Kill();
+        CancelInvoke(nameof(GroundPoundCancleSearch));
         if (_jumpCoroutine != null)
         {
             StopCoroutine(_jumpCoroutine);
