@@ -86,14 +86,15 @@ public class BreakableTileManager : MonoBehaviour
 
 
     /// <summary>
-    /// Can call FinishedTask even when Update has already finished the task, since the finished
-    /// flag is not checked here.
+    /// Calls FinishedTask only when Update has not already finished the task, since the finished
+    /// flag is checked here.
     /// </summary>
     public void CheckFinished()
     {
-        if (transform.childCount == 1)
+        if (transform.childCount == 1 && !finished)
         {
             FinishedTask();
+            finished = true;
         }
     }
 
