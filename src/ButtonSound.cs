@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 // Script is added to every button in the main menu
-public class ButtonSound : MonoBehaviour
+public class ButtonSound : MonoBehaviour, ISelectHandler
 {
     // In Unity, some Emitter are used...
     // ...is, how it is for the moment, not the intended form of use for the Emitters!
