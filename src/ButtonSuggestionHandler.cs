@@ -17,6 +17,8 @@ public class ButtonSuggestionHandler : MonoBehaviour
 
     private bool canQuickMerge;
 
+    private bool started;
+
     void Awake()
     {
         // Only the first instance becomes the shared one; later instances leave it unchanged.
@@ -29,6 +31,15 @@ public class ButtonSuggestionHandler : MonoBehaviour
     void Start()
     {
         InventoryInputHandler.instance.movingItemChanged += SetMovingItem;
+        started = true;
+    }
+
+    void OnEnable()
+    {
+        if (started)
+        {
+            InventoryInputHandler.instance.movingItemChanged += SetMovingItem;
+        }
     }
 
     void OnDisable()
