@@ -21,6 +21,6 @@ public class EnergyContainer : MonoBehaviour
 
     public void SetYOffset(float offset)
     {
-        this.Slot.localPosition = new Vector2(this.Slot.transform.position.x, this.Slot.transform.position.y + offset);
+        this.Slot.localPosition = new Vector2(this.Slot.localPosition.x, this.Slot.localPosition.y + offset);
     }
 }
