@@ -12,14 +12,14 @@ public class EvadeBallForce : CharChip
     {
         _player.Dodge += MoveBallToPlayer;
 
-        // All three branches do the same thing, so the null check does not prevent a null
-        // reference when there is no stage controller.
+        // The first two branches do the same thing; without a stage controller the array is
+        // left empty.
         if (AbstractStageController.Instance != null)
             ballInstances = AbstractStageController.Instance.GetBallInstances();
         else if (AbstractStageController.Instance != null)
             ballInstances = AbstractStageController.Instance.GetBallInstances();
         else
-            ballInstances = AbstractStageController.Instance.GetBallInstances();
+            ballInstances = new Ball[0];
 
         int startMoveDistanceIndex = this.StatNames.IndexOf("force");
         if (startMoveDistanceIndex >= 0)
@@ -34,7 +34,9 @@ public class EvadeBallForce : CharChip
     private void MoveBallToPlayer()
     {
         // The int overload of Random.Range excludes the upper bound, so every index is valid; an
-        // empty array still fails.
+        // empty array moves nothing.
+        if (ballInstances.Length == 0)
+            return;
         int selectedBall = Random.Range(0, ballInstances.Length);
         Rigidbody2D rb = ballInstances[selectedBall].GetComponent<Rigidbody2D>();
         Vector2 direction = transform.position - ballInstances[selectedBall].transform.position;
