@@ -170,7 +170,8 @@ public class Flying : Enemy
         StartNormal();
         CancelInvoke(nameof(TryCharging));
         // Rage charges start after 2s and repeat chargeFreqMultiply times as often.
-        InvokeRepeating(nameof(TryCharging), (2), chargeFrequency / chargeFreqMultiply);
+        if (charge)
+            InvokeRepeating(nameof(TryCharging), (2), chargeFrequency / chargeFreqMultiply);
     }
 
     protected override void ApplyIndividualDifficultyScales()
