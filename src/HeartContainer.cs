@@ -16,6 +16,6 @@ public class HeartContainer : MonoBehaviour
 
     public void SetYOffset(float offset)
     {
-        this.Slot.localPosition = new Vector2(this.Slot.transform.position.x, this.Slot.transform.position.y + offset);
+        this.Slot.localPosition = new Vector2(this.Slot.localPosition.x, this.Slot.localPosition.y + offset);
     }
 }
