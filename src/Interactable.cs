@@ -63,8 +63,8 @@ public class Interactable : MonoBehaviour
 
     void OnTriggerEnter2D(Collider2D col)
     {
-        // Deactivating while the player is inside skips the exit path, so the player keeps the
-        // subscription and the prompt stays visible.
+        // Deactivating while the player is inside skips the exit events, so the prompt stays
+        // visible.
         if (Activated)
         {
             if (col.CompareTag("Player"))
@@ -80,12 +80,13 @@ public class Interactable : MonoBehaviour
 
     void OnTriggerExit2D(Collider2D other)
     {
+        if (other.CompareTag("Player"))
+            other.gameObject.GetComponent<PlayerBehaviour>().TriggerInteraction -= TriggerInteractable;
         if (Activated)
         {
             if (other.CompareTag("Player"))
             {
                 LeaveZone.Invoke();
-                other.gameObject.GetComponent<PlayerBehaviour>().TriggerInteraction -= TriggerInteractable;
                 spriteRenderer.gameObject.SetActive(false);
             }
         }
