@@ -493,7 +493,7 @@ public class InventoryController : MonoBehaviour
                     bool areWrappers = false;
                     foreach (var entry in ballEntries)
                     {
-                        if ((!((StringType)entry.Value.data[DataTable_KEYS.Balls.Ball._Name][typeof(StringType)]).Value.Contains("wrapper")) && item.ID != entry.Key)
+                        if ((((StringType)entry.Value.data[DataTable_KEYS.Balls.Ball._Name][typeof(StringType)]).Value.IndexOf("wrapper", StringComparison.OrdinalIgnoreCase) < 0) && item.ID != entry.Key)
                         {
                             areWrappers = true;
                             break;
@@ -753,7 +753,7 @@ public class InventoryController : MonoBehaviour
         {
             for (int i = 0; i < ballIds.Count; i++)
             {
-                if (!runSave.GetData<StringType>(DataTable_KEYS.Balls.TableName, ballIds[i], DataTable_KEYS.Balls.Ball._Name).Value.Contains("wrapper"))
+                if (runSave.GetData<StringType>(DataTable_KEYS.Balls.TableName, ballIds[i], DataTable_KEYS.Balls.Ball._Name).Value.IndexOf("wrapper", StringComparison.OrdinalIgnoreCase) < 0)
                 {
                     btnMoveOn.SetActive(true);
                     return;
