@@ -88,7 +88,8 @@ public class InventorySlot : MonoBehaviour, IDropHandler, ISelectHandler
             // by the early return.
             RuntimeManager.PlayOneShot(s_PlaceItem);
             // new item can be placed on same type -> switch items around
-            if (DepositItem != null && newItem.InventorySlot.AcceptableTypes.Contains(DepositItem.ItemType))
+            if (DepositItem != null && newItem.InventorySlot != null
+                && newItem.InventorySlot.AcceptableTypes.Contains(DepositItem.ItemType))
             {
                 // An item moving from a slot that is not an equipment slot goes into an equipment
                 // slot here, so the item that was there leaves equipment and is unequipped.
@@ -104,10 +105,11 @@ public class InventorySlot : MonoBehaviour, IDropHandler, ISelectHandler
                 // remove item from old slot
                 newItem.InventorySlot.SetDepositItem(null);
             } else if (DepositItem != null
-                       && !newItem.InventorySlot.AcceptableTypes.Contains(DepositItem.ItemType))
+                       && (newItem.InventorySlot == null
+                           || !newItem.InventorySlot.AcceptableTypes.Contains(DepositItem.ItemType)))
             {
-                // Swap refused because the other slot cannot take the current item; both items
-                // stay where they are.
+                // Swap refused because there is no other slot or it cannot take the current item;
+                // both items stay where they are.
                 return;
             }
 
