@@ -46,9 +46,9 @@ public class ItemDescriptionCreator : MonoBehaviour
         StringBuilder sb = new StringBuilder();
 
         // Damage is looked up before the null and count checks below, so a stat list with no
-        // "damage" entry gives index -1 and the indexer throws.
-        int index = statNames.IndexOf("damage");
-        if (statValues[index] > 0)
+        // "damage" entry gives index -1 and no damage line is written.
+        int index = statNames != null ? statNames.IndexOf("damage") : -1;
+        if (index >= 0 && statValues != null && index < statValues.Count && statValues[index] > 0)
         {
             sb.AppendLine("<color=#" + colorCodePos + ">" + LocalizeString.GetAttributesLocalization("damage") + " : " + statValues[index].ToString() + "</color>");
         }
