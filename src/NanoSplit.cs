@@ -145,8 +145,8 @@ public class NanoSplit : BallChip {
         Vector2[] directions = new Vector2[amount];
 
         // Startwinkel ist die halbe gespreizter Winkel links von der angegebenen Richtung
-        float angleStep = angle / (amount - 1);
-        float startAngle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg - angle / 2;
+        float angleStep = amount > 1 ? angle / (amount - 1) : 0f;
+        float startAngle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg - (amount > 1 ? angle / 2 : 0f);
         for (int i = 0; i < amount; ++i) {
             // Winkel für aktuellen Ball; Start Winkel erhöht um Winkelschritt * Ball Index
             float currentAngle = startAngle + i * angleStep;
