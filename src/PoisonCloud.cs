@@ -22,6 +22,7 @@ public class PoisonCloud : MonoBehaviour
     {
         // One manager per player is reused so overlapping clouds share one counter and damage
         // timer.
+        inCloud = true;
         pcm = col.GetComponentInChildren<PoisonCloudManager>();
         if (pcm != null)
         {
@@ -38,6 +39,8 @@ public class PoisonCloud : MonoBehaviour
     {
         // The short delay lets the player enter a neighbouring cloud before leaving this one, so
         // the counter does not hit zero between overlapping clouds.
+        if (!inCloud) return;
+        inCloud = false;
         Invoke("DelayedLeave", 0.05f);
     }
 
@@ -49,6 +52,11 @@ public class PoisonCloud : MonoBehaviour
     public void KillCloud()
     {
         anim.SetTrigger("Kill");
+        if (inCloud)
+        {
+            inCloud = false;
+            pcm.PlayerLeaves();
+        }
         Destroy(gameObject,0.5f);
     }
     
