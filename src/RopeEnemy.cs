@@ -260,7 +260,7 @@ public class RopeEnemy : Enemy
                 Invoke("MoveUp", waitTime);
                 break;
             case State.FallDown:
-                _fallDownTween.TogglePause();
+                _fallDownTween.Play();
                 break;
         }
     }
