@@ -30,6 +30,7 @@ public class RotatingLaserAttack : MonoBehaviour
 
     private Tween rotationTween;
     private Sequence scaleSequence;
+    private Coroutine rotationRoutine;
 
     private void Start()
     {
@@ -44,7 +45,9 @@ public class RotatingLaserAttack : MonoBehaviour
 
     public void StartRotate(bool isClockwise, float rotationSpeed)
     {
-        StartCoroutine(RotationRoutine(isClockwise, rotationSpeed));
+        if (rotationRoutine != null)
+            StopCoroutine(rotationRoutine);
+        rotationRoutine = StartCoroutine(RotationRoutine(isClockwise, rotationSpeed));
     }
 
     IEnumerator RotationRoutine(bool isClockwise, float rotationSpeed)
@@ -87,6 +90,11 @@ public class RotatingLaserAttack : MonoBehaviour
     /// </summary>
     public void StopContinuousRotation(out bool isStopped)
     {
+        if (rotationRoutine != null)
+        {
+            StopCoroutine(rotationRoutine);
+            rotationRoutine = null;
+        }
         if (rotationTween.IsActive())
         {
             rotationTween.Kill();
