@@ -24,6 +24,7 @@ public class RotatingLaserGun : MonoBehaviour
     [SerializeField] EventReference _retractSound;
 
     Vector2 outPos;
+    private Coroutine activateRoutine;
     
     private const string LASER_BUILDUP_TRIGGER = "Buildup";
     private const string LASER_LASER_TRIGGER = "Laser";
@@ -104,7 +105,7 @@ public class RotatingLaserGun : MonoBehaviour
         
         if (isActive)
         {
-            StartCoroutine(ActivateLaser());
+            activateRoutine = StartCoroutine(ActivateLaser());
         }
         else
         {
@@ -133,6 +134,12 @@ public class RotatingLaserGun : MonoBehaviour
 
     private void DeactivateLaser()
     {
+        if (activateRoutine != null)
+        {
+            StopCoroutine(activateRoutine);
+            activateRoutine = null;
+        }
+        _laserLoopSound.Stop();
         laser.SetAnimationBool(LASER_ACTIVE, false);
         laser.StopLaser();
         laser.SetAnimationTrigger(LASER_DISSIPATE_TRIGGER);

@@ -465,7 +465,7 @@ public class BossTests : EnemyTest
         var scale = Nested(typeof(RotatingLaserAttack), "ScaleAnimationData", ("scaleValue", 1f), ("scaleDuration", 0.05f));
         On<RotatingLaserAttack>(go, ("modelTransform", model), ("bulletPrefab", Asset(bullet)), ("laserGuns", guns), ("levers", levers), ("scaleUp", scale), ("scaleDown", scale));
         var brain = On<RotatingLaserBrain>(go, ("healthHitBox", go.GetComponent<BoxCollider2D>()), ("openAnim", Clip(0.1f)), ("closeAnim", Clip(0.1f)),
-            ("waitShootDelay", 0.2f), ("restDuration", 0.2f), ("p1shootDelay", 0.1f), ("p1shootInterval", 0.1f), ("p1shootTicks", 2), ("p2laserShootDuration", 0.5f),
+            ("waitShootDelay", 0.2f), ("restDuration", 0.2f), ("p1shootDelay", 0.1f), ("p1shootInterval", 0.1f), ("p1shootTicks", 2), ("p2laserShootDuration", 1f),
             ("switchGunsDuration", 0.2f));
         var music = Mk<FMODBossParameterManager>("Music");
         Main(go, 30, (0.66f, () => { brain.IncreasePhase(); music.IncrementBossPhaseParameter(); }), (0.33f, brain.IncreasePhase), (0f, () => { brain.Die(); music.BossDefeated(); }));
