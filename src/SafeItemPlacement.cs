@@ -42,6 +42,7 @@ public class SafeItemPlacement : MonoBehaviour
 
     private void OnTriggerStay2D(Collider2D collision)
     {
-        SmoothPush(collision);
+        if (collision.gameObject.CompareTag("Spikes"))
+            SmoothPush(collision);
     }
 }
