@@ -28,6 +28,7 @@ public class SettingsResolution : MonoBehaviour
         resolutionDropdown.ClearOptions();
         List<string> options = new List<string>();
         string option = "";
+        currentResolutionIndex = -1;
         
 
         for (int i = 0; i < availableResolutions.Length; i++)
@@ -43,9 +44,9 @@ public class SettingsResolution : MonoBehaviour
                 currentResolutionIndex = i;
             }
         }
-        // An unset saved index overrides any width and height match with the last entry, then
+        // An unset saved index, or no width and height match, falls back to the last entry, then
         // stores it through the save callback.
-        if (resolutionIndex == -1)
+        if (resolutionIndex == -1 || currentResolutionIndex == -1)
         {
             //Taking last index cuz it´s the most up to date 
             currentResolutionIndex = Screen.resolutions.Length - 1;
@@ -55,7 +56,7 @@ public class SettingsResolution : MonoBehaviour
 
 
         resolutionDropdown.AddOptions(options);
-        // If nothing matched and the saved index was not -1, the value stays -1.
+        // The value always refers to a listed entry here.
         resolutionDropdown.value = currentResolutionIndex;
         resolutionDropdown.RefreshShownValue();
     }
@@ -64,9 +65,9 @@ public class SettingsResolution : MonoBehaviour
     {
         currentResolutionIndex = resolutionIndex;
         Resolution resolution = availableResolutions[resolutionIndex];
-        // Skips SetResolution when the chosen mode already matches the current one, avoiding an
+        // Skips SetResolution when the screen already has the chosen size, avoiding an
         // extra mode change.
-        if (!Screen.currentResolution.Equals(resolution))
+        if (Screen.width != resolution.width || Screen.height != resolution.height)
         {
             Screen.SetResolution(resolution.width, resolution.height, Screen.fullScreen);
         }

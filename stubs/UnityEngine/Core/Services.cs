@@ -98,6 +98,7 @@ namespace UnityEngine
         static FullScreenMode s_Mode;
         public static Resolution[] resolutions { get; internal set; }
         public static Resolution currentResolution { get; internal set; }
+        public static int width => currentResolution.width;
         public static int height => currentResolution.height;
         public static bool fullScreen { get => s_Mode != FullScreenMode.Windowed; set => s_Mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         public static FullScreenMode fullScreenMode { get => s_Mode; set => s_Mode = value; }
