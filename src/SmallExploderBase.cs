@@ -17,6 +17,7 @@ public class SmallExploderBase : Enemy
     [SerializeField] private ParticleSystem explosion;
     [SerializeField] protected GameObject explosionDamageBox;
     protected Collider2D coll;
+    private int peakCycle;
     [SerializeField] private Animator anim;
     [SerializeField] private FMODUnity.StudioEventEmitter _explosionSound;
 
@@ -36,9 +37,11 @@ public class SmallExploderBase : Enemy
     /// </summary>
     protected IEnumerator PeakRoutine()
     {
+        int cycle = ++peakCycle;
         ToggleCollider(false);
         anim.SetTrigger("Appear");
         yield return new WaitForSeconds(APPEAR_ANIMATION_DURATION);
+        if (cycle != peakCycle) yield break;
 
         anim.SetTrigger("Explode");
         ToggleCollider(true);
@@ -49,11 +52,13 @@ public class SmallExploderBase : Enemy
 
         // Needed to toggle parameter only after animator switched to exploding state
         yield return new WaitForEndOfFrame();
+        if (cycle != peakCycle) yield break;
 
         // Play Sound 
         _explosionSound.SetParameter("Animation_Speed", chargeAnimSpeedDivider);
 
         yield return new WaitForSeconds(chargeAnimDuration / chargeAnimSpeedDivider);
+        if (cycle != peakCycle) yield break;
 
         anim.speed = 1;
         anim.SetTrigger("Idle");
@@ -62,15 +67,18 @@ public class SmallExploderBase : Enemy
         explosionDamageBox.SetActive(true);
 
         yield return new WaitForSeconds(damageBoxActiveTime);
+        if (cycle != peakCycle) yield break;
 
         explosionDamageBox.SetActive(false);
 
         // Total time visible after the explosion equals visibleDuration, since the damage box time
         // is subtracted.
         yield return new WaitForSeconds(visibleDuration - damageBoxActiveTime);
+        if (cycle != peakCycle) yield break;
 
         anim.SetTrigger("Hide");
         yield return new WaitForSeconds(0.3f);
+        if (cycle != peakCycle) yield break;
         ToggleCollider(false);
     }
 
@@ -91,7 +99,7 @@ public class SmallExploderBase : Enemy
 
     protected override void StunStart()
     {
-        StopCoroutine(PeakRoutine());
+        peakCycle++;
         explosionDamageBox.SetActive(false);
     }
 
