@@ -136,7 +136,6 @@ public class TrainingTargetHealth : Health
                         // keeps the inspector settings.
                         GameObject initObject = Instantiate(gameObject, managerScript.GetRandPos());
                         initObject.transform.localPosition = new Vector2(0, 0);
-                        managerScript.targetHealth = initObject.GetComponent<TargetHealth>();
                     }
 
                     Destroy(gameObject);
