@@ -94,7 +94,7 @@ public class TwitchIRCClient
         isListening = true;
 
         // ReadLine blocks, so reading runs on its own thread. Any read or callback exception is
-        // dropped and the loop continues while isListening is true.
+        // dropped and the loop continues while isListening is true and the server keeps the stream open.
         Thread listenThread = new Thread(() =>
         {
             while (isListening)
@@ -102,6 +102,10 @@ public class TwitchIRCClient
                 try
                 {
                     string line = inputStream.ReadLine();
+                    if (line == null)
+                    {
+                        break;
+                    }
                     msgCallback(line);
                 }
                 catch (Exception)
@@ -115,6 +119,6 @@ public class TwitchIRCClient
 
     public bool IsConnected()
     {
-        return tcpClient == null || tcpClient.Connected;
+        return tcpClient != null && tcpClient.Connected;
     }
 }
