@@ -59,6 +59,11 @@ public class TwitchSettingsHandler : MonoBehaviour
 		settingsSave.LoadDatabase();
 	}
 
+	private void OnDisable()
+	{
+		settingsSave.OnDatabaseLoaded = (DataboxObject.DataboxEvents)Delegate.Remove(settingsSave.OnDatabaseLoaded, new DataboxObject.DataboxEvents(LoadStreamingSettings));
+	}
+
 	private void LoadStreamingSettings()
 	{
 		// A missing or unreadable saved channel leaves the field empty instead of failing.
