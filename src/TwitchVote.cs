@@ -31,6 +31,8 @@ public abstract class TwitchVote : MonoBehaviour
 
 	protected EventSystem cachedEventSystem;
 
+	private readonly object voteLock = new object();
+
 	protected virtual void OnDisable()
 	{
 		StopAllCoroutines();
@@ -94,11 +96,16 @@ public abstract class TwitchVote : MonoBehaviour
 				cachedEventSystem.enabled = true;
 			}
 			Debug.Log("Vote ended!");
-			TwitchManager.Instance.TwitchVoteDisplay.EndVote(voteCounts);
-			TwitchManager.Instance.OnUserCommand -= ProcessCommand;
-			// The winner is computed after the display has frozen the same counts, so screen and
-			// result agree.
-			VoteEndEvent(EvaluateVote());
+			string winKey;
+			lock (voteLock)
+			{
+				TwitchManager.Instance.TwitchVoteDisplay.EndVote(voteCounts);
+				TwitchManager.Instance.OnUserCommand -= ProcessCommand;
+				// The winner is computed after the display has frozen the same counts, so screen and
+				// result agree.
+				winKey = EvaluateVote();
+			}
+			VoteEndEvent(winKey);
 			TwitchManager.Instance.Disconnect();
 		}
 	}
@@ -115,15 +122,18 @@ public abstract class TwitchVote : MonoBehaviour
 		}
 		// A user who votes again moves their vote: old option down one, new option up one, so each
 		// user counts once.
-		if (userVotes.ContainsKey(userCommandData.user))
+		lock (voteLock)
 		{
-			voteCounts[userVotes[userCommandData.user]]--;
-			userVotes[userCommandData.user] = text;
+			if (userVotes.ContainsKey(userCommandData.user))
+			{
+				voteCounts[userVotes[userCommandData.user]]--;
+				userVotes[userCommandData.user] = text;
+				voteCounts[text]++;
+				return;
+			}
+			userVotes.Add(userCommandData.user, text);
 			voteCounts[text]++;
-			return;
 		}
-		userVotes.Add(userCommandData.user, text);
-		voteCounts[text]++;
 	}
 
 	protected bool IsUserCommandInCommands(string command)
@@ -160,13 +170,19 @@ public abstract class TwitchVote : MonoBehaviour
 	{
 		for (int i = 0; i < duration; i++)
 		{
-			TwitchManager.Instance.TwitchVoteDisplay.UpdateVote(voteCounts, duration - i);
+			lock (voteLock)
+			{
+				TwitchManager.Instance.TwitchVoteDisplay.UpdateVote(voteCounts, duration - i);
+			}
 			yield return new WaitForSeconds(1f);
 		}
 		// Runs after the last tick; with duration 10 the display shows 10 down to 1, then the vote
 		// ends.
 		StopVote();
-		Debug.Log(EvaluateVote());
+		lock (voteLock)
+		{
+			Debug.Log(EvaluateVote());
+		}
 	}
 
 	protected string EvaluateVote()
