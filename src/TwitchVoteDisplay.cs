@@ -48,6 +48,7 @@ public class TwitchVoteDisplay : MonoBehaviour
 	{
 		// Stops a fade-out still running from the previous vote before showing this one.
 		canvasGroup.DOKill();
+		CancelInvoke("Hide");
 		titleText.text = title;
 		countdownText.text = duration.ToString();
 		canvasGroup.alpha = 1f;
