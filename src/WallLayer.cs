@@ -168,7 +168,11 @@ public abstract class WallLayer : Enemy
     /// </summary>
     public IEnumerator CancleLoop(bool immediateCancle = false)
     {
-        StopAllCoroutines();
+        // When started on this layer, the caller has already stopped the other coroutines.
+        if (cancleRunsOnSelf)
+            cancleRunsOnSelf = false;
+        else
+            StopAllCoroutines();
 
         if (isOpened)
         {
@@ -299,6 +303,7 @@ public abstract class WallLayer : Enemy
         yield return null;
     }
     private bool isSwitching;
+    private bool cancleRunsOnSelf;
 
     #endregion
 
@@ -314,6 +319,8 @@ public abstract class WallLayer : Enemy
         // loopCancled is not raised.
         if (gameObject.activeSelf)
         {
+            StopAllCoroutines();
+            cancleRunsOnSelf = true;
             StartCoroutine(CancleLoop(true));
         }
     }
