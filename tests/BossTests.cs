@@ -493,6 +493,24 @@ public class BossTests : EnemyTest
     }
 
     [Fact]
+    public void RotatingLaserGunSwitchedOffDuringItsBuildupStaysOffAndStopsItsLoopSound()
+    {
+        var gun = Mk<SpriteRenderer>("Gun");
+        var beam = Mk<BoxCollider2D>();
+        var laserGun = On<RotatingLaserGun>(gun.gameObject, ("laser", Mk<LaserBase>("Laser", gun, ("dmgCollider", beam), ("rayLength", 10))));
+        var loop = Get<FMODUnity.StudioEventEmitter>(laserGun, "_laserLoopSound");
+        EngineHost.Frame();
+
+        laserGun.ToggleLaser(true);
+        Assert.True(loop.IsPlaying());
+        EngineHost.Run(0.1f);
+        laserGun.ToggleLaser(false); // within the 0.3 s buildup
+        EngineHost.Run(0.4f);
+        Assert.False(beam.enabled);
+        Assert.False(loop.IsPlaying());
+    }
+
+    [Fact]
     public void WallBossOpensItsLayersShootsAndBlowsMovesTheSurvivorDownAndDiesWithTheLastLayer()
     {
         var bars = new[] { Mk<Image>(), Mk<Image>() };

@@ -216,6 +216,11 @@ public class EnemyBehaviourTests : EnemyTest
         player.transform.position += new Vector3(5, 0);
         EngineHost.Run(2f);
         Assert.True(player.Health.CurrentHP.Value == 4 && !Danger().activeSelf);
+        player.transform.position -= new Vector3(5, 0); // back in, and the cloud is killed around the player
+        EngineHost.Run(0.5f);
+        All<PoisonCloud>().Single().KillCloud();
+        EngineHost.Run(2f);
+        Assert.True(player.Health.CurrentHP.Value == 4 && !Danger().activeSelf);
     }
 
     [Fact]
@@ -293,6 +298,9 @@ public class EnemyBehaviourTests : EnemyTest
         Assert.Equal(player.ControlSettings.MaxSpeed, player.MaxSpeed);
         EngineHost.Run(1.5f);
         Assert.Equal(0, eye.position.y, 2); // climbed back up
+        rope.StunMe(1.9f); // from the top until just after the next drop begins
+        EngineHost.Run(2.5f);
+        Assert.Equal(-2, eye.position.y, 2); // the drop completes after the stun
         rope.GetComponent<MonsterHealth>().Die();
         EngineHost.Frame();
         Assert.True(root == null);
@@ -323,6 +331,12 @@ public class EnemyBehaviourTests : EnemyTest
         Assert.Equal(4, player.Health.CurrentHP.Value);
         EngineHost.Run(0.7f);
         Assert.Equal(new[] { "Appear", "Explode", "Idle", "Hide" }, A(popped).firedTriggers.Take(4));
+
+        var blast = Get<GameObject>(popped, "explosionDamageBox");
+        Assert.True(Until(() => A(popped).firedTriggers.Count(t => t == "Appear") == 2, 0.5f));
+        popped.StunMe(1f); // stunned while popping out again: that cycle stops, the stun's end starts a new one
+        Assert.False(Until(() => blast.activeSelf, 0.9f));
+        Assert.True(Until(() => blast.activeSelf, 1.5f));
     }
 
     [Fact]
