@@ -156,13 +156,15 @@ public class ChallengeTests : GameTest
         Assert.False(aiming.targetHealth.GetComponent<Collider2D>().enabled);
     }
 
-    [Fact]
-    public void BreakableTiles_BallHitsDamageAndBreakTheirCells_AllBrokenClearsTheStage()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)] // a map of tiles only counts one fewer: it finishes with one tile left, whose break drops nothing more
+    public void BreakableTiles_BallHitsDamageAndBreakTheirCells_AllBrokenClearsTheStage(bool rewardInMap)
     {
         Stage();
         var map = new GameObject("Tiles").AddComponent<Tilemap>();
         var rewardSpot = new GameObject("Reward").transform;
-        rewardSpot.SetParent(map.transform);
+        if (rewardInMap) rewardSpot.SetParent(map.transform);
         var shares = new System.Collections.Generic.List<float>();
         var tiles = Enumerable.Range(2, 3).Select(x =>
         {
@@ -182,7 +184,7 @@ public class ChallengeTests : GameTest
         var manager = map.gameObject.AddComponent<BreakableTileManager>();
         Set(manager, ("RewardPos", rewardSpot), ("finishedTask", new UnityEvent()), ("timeUpClearStage", Clock(new GameObject("Clock"), manager.TimeUp)));
         EngineHost.Frame();
-        Assert.Equal(3, StageProgress.Instance.TotalEnemyLimit);
+        Assert.Equal(rewardInMap ? 3 : 2, StageProgress.Instance.TotalEnemyLimit);
 
         Kick(new Vector2(0, 3.5f), new Vector2(20, 0));
         Assert.Equal(new[] { 0.5f, 0.5f, 0.5f }, shares); // 2 damage of 4 HP each

@@ -148,14 +148,16 @@ public class MainScreenTests : GameTest
         Assert.Equal(0, stored.GetData<IntType>("Settings", "Language", "LanguageID").Value);
     }
 
-    [Fact]
-    public void UnsetLanguageKeepsTheActiveLocaleAndUnsetResolutionTakesTheLastOne()
+    [Theory]
+    [InlineData(-1, 1280, 720)]
+    [InlineData(0, 2560, 1440)] // saved on another monitor: a size the screen does not list
+    public void UnsetLanguageKeepsTheActiveLocaleAndUnsetOrUnlistedResolutionTakesTheLastOne(int index, int width, int height)
     {
         BootSaves();
         SettingsSave.GetData<IntType>("Settings", "Language", "LanguageID").Value = -1;
-        SettingsSave.GetData<IntType>("Settings", "Graphics", "ResolutionIndex").Value = -1;
-        SettingsSave.GetData<IntType>("Settings", "Graphics", "ResolutionWidth").Value = 1280;
-        SettingsSave.GetData<IntType>("Settings", "Graphics", "ResolutionHeight").Value = 720;
+        SettingsSave.GetData<IntType>("Settings", "Graphics", "ResolutionIndex").Value = index;
+        SettingsSave.GetData<IntType>("Settings", "Graphics", "ResolutionWidth").Value = width;
+        SettingsSave.GetData<IntType>("Settings", "Graphics", "ResolutionHeight").Value = height;
         SettingsSave.SaveDatabase();
         LocalizationSettings.SelectedLocale = German;
 

@@ -114,6 +114,21 @@ public class TwitchTests : MapScreenTest
     }
 
     [Fact]
+    public void ClientIsNotConnectedBeforeConnectingAndStopsListeningWhenTheServerCloses()
+    {
+        int lines = 0, nulls = 0;
+        var client = new TwitchIRCClient(line => { if (line == null) nulls++; else lines++; });
+        Assert.False(client.IsConnected());
+        client.ConnectAsync("justinfan1", null, null).Wait();
+        client.ListenForMessages();
+        Assert.True(Until(() => lines == 1, false)); // the welcome
+        server.Dispose();
+        Thread.Sleep(100);
+        Assert.Equal(0, nulls);
+        client.Disconnect();
+    }
+
+    [Fact]
     public void ChatVoteOnTheMapClicksTheWinningNode()
     {
         using var mainThread = new MainThread();
