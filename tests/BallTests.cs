@@ -399,19 +399,22 @@ public class BallTests : BallTest
         Assert.True(Get<ParticleSystem>(nano, "returnParticles").isPlaying);
     }
 
-    [Fact]
-    public void NanoSplitBurstsIntoMinisOnAWallAndMergesBack()
+    [Theory]
+    [InlineData(3)]
+    [InlineData(1)]
+    public void NanoSplitBurstsIntoMinisOnAWallAndMergesBack(int count)
     {
         Wall(4, 0, 1, 6);
         var mini = B<Ball>(sound: typeof(FMODMiniSlimeBallSoundController));
         EngineHost.MakePrefab(mini.gameObject);
-        var ball = B<Ball>("count=3", sound: typeof(FMODSlimeBallSoundController));
+        var ball = B<Ball>($"count={count}", sound: typeof(FMODSlimeBallSoundController));
         var body = ball.GetComponent<Collider2D>();
         Put<NanoSplit>(Child(Chips(ball), "Split"), ball, ("miniPrefab", mini.gameObject), ("miniStats", new BallStats(Initial, "b_basic")), ("toggleColls", new[] { body }));
         Frames();
         ball.Kick(V(12));
         Run(0.5f);
-        Assert.Equal((4, false), (UnityEngine.Object.FindObjectsOfType<Ball>().Length, body.enabled));
+        Assert.Equal((count + 1, false), (UnityEngine.Object.FindObjectsOfType<Ball>().Length, body.enabled));
+        Assert.Contains(V(18), UnityEngine.Object.FindObjectsOfType<Ball>().Select(b => b.RBody.velocity)); // one mini flies straight on, 1.5 times the kick
         Run(5.2f);
         Assert.Equal((1, true), (UnityEngine.Object.FindObjectsOfType<Ball>().Length, body.enabled));
     }

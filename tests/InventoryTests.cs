@@ -231,8 +231,10 @@ public class InventoryTests : InventorySceneTest
     public void ItemsDroppedIntoFittingSlotsAreEquippedOthersRefusedAndMovingOutUnequips()
     {
         NewRun();
+        RunSave.GetData<StringType>("Balls", CharacterList("Balls")[0], "Name").Value = "b_Wrapper"; // a wrapper alone does not let the run move on
         string chip = MaxHealthChip(), ball = NewItem(ItemEnum.Ball, "b_heavy"), ballChip = NewItem(ItemEnum.BallChip, "bc_charge");
         OpenInventory();
+        var moveOn = EngineHost.GetField<GameObject>(InventoryController.instance, "btnMoveOn");
         string equipped = CharacterList("Chips")[0];
         int health = CharacterStat("MaxHealth").Value;
 
@@ -253,11 +255,12 @@ public class InventoryTests : InventorySceneTest
         Assert.Contains(ball, run.GetData<StringListType>("Game", "Character", "Balls").Value);
         Assert.Equal(new[] { ballChip }, run.GetData<StringListType>("Balls", ball, "BallChip").Value);
         Assert.Equal(health + 1, SavedHealth());
+        Assert.True(moveOn.activeSelf);
 
         Drag(Item(chip), BackPack.Slots[0]);
         Drag(Item(ball), BackPack.Slots[1]);
 
-        Assert.False(Item(chip).IsEquipped || Item(ball).IsEquipped);
+        Assert.False(Item(chip).IsEquipped || Item(ball).IsEquipped || moveOn.activeSelf);
         Assert.Equal(health, SavedHealth());
         Assert.Equal(new[] { chip, ball }, InventoryList("Storage").Select(i => i.Id));
         Assert.DoesNotContain(chip, CharacterList("Chips"));
@@ -375,5 +378,9 @@ public class InventoryTests : InventorySceneTest
         Assert.False(run.EntryExists("Balls", ball) || run.EntryExists("BallChips", chip));
         Assert.Empty(run.GetData<StringListType>("Game", "Character", "Balls").Value);
         Assert.True(run.EntryExists("Balls", spare));
+
+        RunSave.GetData<StringType>("Balls", DataBoxTools.AddBallFromInitial(Initial, RunSave, "b_basic"), "Name").Value = "b_Wrapper";
+        Press(Item(spare).InventorySlot, Handler.RemoveButton); // a wrapper left alone is no real ball either
+        Assert.True(RunSave.EntryExists("Balls", spare));
     }
 }

@@ -43,7 +43,7 @@ public class PlayerTests : GameTest
         new GameObject("Fill").transform.SetParent(heart.transform);
         Set(heart.AddComponent<HeartContainer>(), ("Fill", heart.transform.GetChild(0).gameObject), ("Slot", heart.transform));
         EngineHost.MakePrefab(heart);
-        Add<HealthPointsHUD>(("heardContainer", heart));
+        Add<HealthPointsHUD>(("heardContainer", heart), ("offset", 0.25f)).transform.position = new Vector3(-8, 4, 0); // in a screen corner, not at the origin
         Add<RedBorderManager>(("border", new GameObject("Border").AddComponent<Image>()));
         var status = new GameObject("Status");
         Set(status.AddComponent<StatusText>(), ("tm_text", status.AddComponent<TextMeshProUGUI>()), ("duration", 0.5f), ("endScale", Vector3.one));
@@ -213,6 +213,7 @@ public class PlayerTests : GameTest
         Assert.Equal(4, player.Health.CurrentHP.Value);
         var hearts = HealthPointsHUD.instance.GetComponentsInChildren<HeartContainer>();
         Assert.Equal(new[] { true, true, true, true, false }, hearts.Select(h => EngineHost.GetField<GameObject>(h, "Fill").activeSelf));
+        Assert.Equal(new[] { 0.25f, -0.25f, 0.25f, -0.25f, 0.25f }.Select(y => new Vector2(0, y)), hearts.Select(h => (Vector2)h.transform.position)); // spawned at the origin, only shifted up or down
         var border = EngineHost.GetField<Image>(RedBorderManager.Instance, "border");
         Assert.True(border.color.a > 0.8f); // the red border flashes
 
