@@ -146,6 +146,16 @@ public class HomeAndTutorialTests : StageTest
         PressInteract();
         Assert.False(prompt.gameObject.activeSelf);
         Assert.Equal(2, fired);
+
+        zone.Activated = true;
+        MovePlayer(new Vector3(-30, 1, 0));
+        MovePlayer(new Vector3(-20, 1, 0));
+        zone.Activated = false; // switched off with the player inside, who then leaves and comes back
+        MovePlayer(new Vector3(-30, 1, 0));
+        zone.Activated = true;
+        MovePlayer(new Vector3(-20, 1, 0));
+        PressInteract();
+        Assert.Equal((2, 1, 3), (on, off, fired));
     }
 
     [Fact]
