@@ -1,4 +1,3 @@
-using System;
 using Databox;
 using TMPro;
 using UnityEngine;
@@ -33,7 +32,7 @@ public class TwitchSettingsHandler : MonoBehaviour
 	{
 		prompt.text = string.Empty;
 		// Without a manager the buttons keep their scene defaults.
-		if (!(TwitchManager.Instance != null))
+		if (TwitchManager.Instance == null)
 		{
 			return;
 		}
@@ -55,13 +54,13 @@ public class TwitchSettingsHandler : MonoBehaviour
 	private void OnEnable()
 	{
 		// The handler is added before loading so it runs when the load finishes.
-		settingsSave.OnDatabaseLoaded = (DataboxObject.DataboxEvents)Delegate.Combine(settingsSave.OnDatabaseLoaded, new DataboxObject.DataboxEvents(LoadStreamingSettings));
+		settingsSave.OnDatabaseLoaded += LoadStreamingSettings;
 		settingsSave.LoadDatabase();
 	}
 
 	private void OnDisable()
 	{
-		settingsSave.OnDatabaseLoaded = (DataboxObject.DataboxEvents)Delegate.Remove(settingsSave.OnDatabaseLoaded, new DataboxObject.DataboxEvents(LoadStreamingSettings));
+		settingsSave.OnDatabaseLoaded -= LoadStreamingSettings;
 	}
 
 	private void LoadStreamingSettings()
@@ -88,7 +87,7 @@ public class TwitchSettingsHandler : MonoBehaviour
 	{
 		// An empty channel is ignored; the button is disabled until success or failure turns it
 		// back on, blocking repeat requests.
-		if (!(channelInputfield.text == string.Empty))
+		if (channelInputfield.text != string.Empty)
 		{
 			// Disabled before the request, since a refused connection can report failure at once.
 			activateButton.enabled = false;

@@ -64,8 +64,7 @@ public abstract class TwitchVote : MonoBehaviour
 		// earlier vote.
 		userVotes = new Dictionary<string, string>();
 		voteCounts = new Dictionary<string, int>();
-		TwitchCommand[] array = commands;
-		foreach (TwitchCommand twitchCommand in array)
+		foreach (TwitchCommand twitchCommand in commands)
 		{
 			// Every option starts at zero, so the display shows all options and EvaluateVote sees
 			// the full set.
@@ -89,7 +88,7 @@ public abstract class TwitchVote : MonoBehaviour
 
 	public virtual void StopVote()
 	{
-		if (!(TwitchManager.Instance == null))
+		if (TwitchManager.Instance != null)
 		{
 			if (isBlockInput)
 			{
@@ -138,8 +137,7 @@ public abstract class TwitchVote : MonoBehaviour
 
 	protected bool IsUserCommandInCommands(string command)
 	{
-		TwitchCommand[] array = commands;
-		foreach (TwitchCommand twitchCommand in array)
+		foreach (TwitchCommand twitchCommand in commands)
 		{
 			if (twitchCommand.IsCommandOrAlias(command))
 			{
@@ -154,8 +152,7 @@ public abstract class TwitchVote : MonoBehaviour
 	/// </summary>
 	protected string GetMainCommand(string command)
 	{
-		TwitchCommand[] array = commands;
-		foreach (TwitchCommand twitchCommand in array)
+		foreach (TwitchCommand twitchCommand in commands)
 		{
 			if (twitchCommand.IsCommandOrAlias(command))
 			{
@@ -188,21 +185,13 @@ public abstract class TwitchVote : MonoBehaviour
 	protected string EvaluateVote()
 	{
 		// No options or no positive count means no winner, returned as an empty string.
-		if (voteCounts.Count == 0 || voteCounts.All(delegate(KeyValuePair<string, int> kvp)
-		{
-			int value2 = kvp.Value;
-			return value2 <= 0;
-		}))
+		if (voteCounts.Count == 0 || voteCounts.All(kvp => kvp.Value <= 0))
 		{
 			return string.Empty;
 		}
 		// On a tie, the first of the tied entries in dictionary order wins, since the sort keeps
 		// their order.
-		KeyValuePair<string, int> keyValuePair = voteCounts.OrderByDescending(delegate(KeyValuePair<string, int> kvp)
-		{
-			int value = kvp.Value;
-			return value;
-		}).First();
+		KeyValuePair<string, int> keyValuePair = voteCounts.OrderByDescending(kvp => kvp.Value).First();
 		if (keyValuePair.Value <= 0)
 		{
 			return string.Empty;

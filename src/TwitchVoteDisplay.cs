@@ -78,7 +78,7 @@ public class TwitchVoteDisplay : MonoBehaviour
 		for (int k = 0; k < optionDisplays.Count; k++)
 		{
 			// Rows fade in one after another; with delay 0.1 the third row starts at 0.2 s.
-			sequence.Insert(displayFadeDelay * (float)k, optionDisplays[k].CanvasGroup.DOFade(1f, displayFadeIn));
+			sequence.Insert(displayFadeDelay * k, optionDisplays[k].CanvasGroup.DOFade(1f, displayFadeIn));
 		}
 	}
 
