@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 10, jobs 26 and 27: the achievement system, its display and every observer.</summary>
+/// <summary>The achievement system, its display and every observer.</summary>
 public class AchievementTests : HubTest
 {
     public AchievementTests()

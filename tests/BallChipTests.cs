@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 8, job 21: each ball chip, added with its stats to a kicked ball (damage 2, no crits).</summary>
+/// <summary>Each ball chip, added with its stats to a kicked ball (damage 2, no crits).</summary>
 public class BallChipTests : BallTest
 {
     /// <summary>A ball whose own scripts are awake, with the chip added after, as the stage spawns them.</summary>

@@ -166,7 +166,7 @@ public abstract class BallTest : EnemyTest
     }
 }
 
-/// <summary>Issue 8, jobs 19-20: the ball core and each special ball.</summary>
+/// <summary>The ball core and each special ball.</summary>
 public class BallTests : BallTest
 {
     [Theory]

@@ -10,7 +10,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 12, job 30: each boss fight from its entry point through its phases to RunFinish and the reward.</summary>
+/// <summary>Each boss fight from its entry point through its phases to RunFinish and the reward.</summary>
 public class BossTests : EnemyTest
 {
     readonly BossRewardSpawn reward;

@@ -11,7 +11,7 @@ using UnityEngine.Tilemaps;
 using Xunit;
 
 /// <summary>
-/// Issue 13, jobs 31-35: challenge stages and the training room, hit by kicked balls.
+/// Challenge stages and the training room, hit by kicked balls.
 /// </summary>
 public class ChallengeTests : GameTest
 {

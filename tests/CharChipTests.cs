@@ -3,7 +3,7 @@ using Databox;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 8, job 22: each character chip, added to the player (at -3, 0) as the stage adds them.</summary>
+/// <summary>Each character chip, added to the player (at -3, 0) as the stage adds them.</summary>
 public class CharChipTests : BallTest
 {
     /// <summary>A ball at x, handed to the stage as the run's only ball.</summary>

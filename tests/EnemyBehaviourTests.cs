@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 
-/// <summary>Issue 11, job 29: each enemy's behaviour, one short test per enemy.</summary>
+/// <summary>Each enemy's behaviour, one short test per enemy.</summary>
 public class EnemyBehaviourTests : EnemyTest
 {
     static WallDetector Detector(Component parent, UnityAction onHit)

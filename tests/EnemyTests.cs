@@ -199,7 +199,7 @@ public abstract class EnemyTest : GameTest
     }
 }
 
-/// <summary>Issue 11, job 28: enemy health, death and loot, stun, rage and contact damage.</summary>
+/// <summary>Enemy health, death and loot, stun, rage and contact damage.</summary>
 public class EnemyTests : EnemyTest
 {
     [Fact]

@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
 
-/// <summary>Issue 15, jobs 38-42: combat feedback, camera, level elements, scriptable-object events and the idle demo.</summary>
+/// <summary>Combat feedback, camera, level elements, scriptable-object events and the idle demo.</summary>
 public class FeedbackAndLevelTests : HubTest
 {
     static T Find<T>() where T : Object => Object.FindObjectOfType<T>();

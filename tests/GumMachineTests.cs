@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Scene building for issues 10 and 15 on top of the enemy stage (stage controller, effector, damage texts, player and
+/// Scene building on top of the enemy stage (stage controller, effector, damage texts, player and
 /// ball builders): UI objects, and the hub's gum machine as its scene puts it together.
 /// </summary>
 public abstract class HubTest : EnemyTest
@@ -101,7 +101,7 @@ public abstract class HubTest : EnemyTest
     }
 }
 
-/// <summary>Issue 10, job 25: the gum machine.</summary>
+/// <summary>The gum machine.</summary>
 public class GumMachineTests : HubTest
 {
     public GumMachineTests()

@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// Issue 6, jobs 13-15: the scenes "HomeBase" and "Tutorial" built in code, entered with a new run's save in memory.
+/// The scenes "HomeBase" and "Tutorial" built in code, entered with a new run's save in memory.
 /// </summary>
 public class HomeAndTutorialTests : StageTest
 {

@@ -202,7 +202,7 @@ public abstract class InventorySceneTest : GameTest
 
 
 /// <summary>
-/// Job 23: the inventory between stages.
+/// The inventory between stages.
 /// </summary>
 public class InventoryTests : InventorySceneTest
 {

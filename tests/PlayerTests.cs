@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Issue 7, jobs 16-18: the player prefab built in code, driven by its input actions.
+/// The player prefab built in code, driven by its input actions.
 /// </summary>
 public class PlayerTests : GameTest
 {

@@ -138,7 +138,7 @@ public abstract class MapScreenTest : GameTest
 }
 
 /// <summary>
-/// Jobs 7-9: a new run (scene "GenerateWorld"), the next biotope after a boss, and the map screen.
+/// A new run (scene "GenerateWorld"), the next biotope after a boss, and the map screen.
 /// </summary>
 public class RunAndMapTests : MapScreenTest
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 24: the shop stage.
+/// The shop stage.
 /// </summary>
 public class ShopTests : InventorySceneTest
 {

@@ -177,7 +177,7 @@ public abstract class StageTest : GameTest
 }
 
 /// <summary>
-/// Issue 5, jobs 10-12: the scene "GeneralLevel" built in code plays the stage stored in the run save.
+/// The scene "GeneralLevel" built in code plays the stage stored in the run save.
 /// </summary>
 public class StageTests : StageTest
 {

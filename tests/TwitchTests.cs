@@ -15,7 +15,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 36-37: the streamer's channel setting and the chat vote on the next map node, against the
+/// The streamer's channel setting and the chat vote on the next map node, against the
 /// IRC server replacement on a free loopback port (TWITCH_IRC_HOST / TWITCH_IRC_PORT).
 /// </summary>
 public class TwitchTests : MapScreenTest
