@@ -21,12 +21,11 @@ public class EvadeBallForce : CharChip
         else
             ballInstances = new Ball[0];
 
-        int startMoveDistanceIndex = this.StatNames.IndexOf("force");
-        if (startMoveDistanceIndex >= 0)
+        int forceIndex = this.StatNames.IndexOf("force");
+        if (forceIndex >= 0)
         {
-            // The force stat replaces the serialized strength; the variable name does not match
-            // what it holds.
-            this.forceStrenght = this.StatValues[startMoveDistanceIndex];
+            // The force stat replaces the serialized strength.
+            this.forceStrenght = this.StatValues[forceIndex];
         }
     }
 
