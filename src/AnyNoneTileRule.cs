@@ -17,11 +17,11 @@ public class AnyNoneTileRule : RuleTile<AnyNoneTileRule.Neighbor>
 	/// </summary>
 	public override bool RuleMatch(int neighbor, TileBase tile)
 	{
-		if (neighbor == 1)
+		if (neighbor == Neighbor.Any)
 		{
 			return tile != null;
 		}
-		if (neighbor != 2)
+		if (neighbor != Neighbor.None)
 		{
 			return false;
 		}

@@ -28,15 +28,15 @@ public class GroupTileRule : RuleTile<GroupTileRule.Neighbor>
 		{
 		// Matches only neighbours that are this tile type with the same group number; other tile
 		// types never match.
-		case 3:
+		case Neighbor.Group:
 			return tile is GroupTileRule && (tile as GroupTileRule).tileGroup == tileGroup;
-		case 6:
+		case Neighbor.PartnerGroup:
 			// Matches neighbours whose group equals this tile's partnerGroup, letting two groups
 			// join.
 			return tile is GroupTileRule && (tile as GroupTileRule).tileGroup == partnerGroup;
-		case 4:
+		case Neighbor.Any:
 			return tile != null;
-		case 5:
+		case Neighbor.None:
 			return tile == null;
 		default:
 			return base.RuleMatch(neighbor, tile);
