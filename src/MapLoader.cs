@@ -125,22 +125,22 @@ public class MapLoader : MonoBehaviour
 		var levels = levelData.GetEntriesFromTable(table);
 		
 		
-		List<ResourceType> losi;
+		List<ResourceType> stagePrefabs;
 		// Normal and Miniboss levels must match both difficulty, taken as xPos, and biome; other
 		// tables match biome only.
 		if(stageType is FlowNodeType.FlowNodeTypeEnum.Normal or FlowNodeType.FlowNodeTypeEnum.Miniboss or FlowNodeType.FlowNodeTypeEnum.Secret)
 		{
-			losi = levels.Where(pair => ((IntType)pair.Value.data[DataTable_KEYS.Levels.Stage._Difficulty][typeof(IntType)]).Value == xPos && ((IntType)pair.Value.data[DataTable_KEYS.Levels.Stage._Biotop][typeof(IntType)]).Value == Biotop).Select(pair => pair.Value.data[DataTable_KEYS.Levels.Stage._Stage][typeof(ResourceType)] as ResourceType).ToList();
+			stagePrefabs = levels.Where(pair => ((IntType)pair.Value.data[DataTable_KEYS.Levels.Stage._Difficulty][typeof(IntType)]).Value == xPos && ((IntType)pair.Value.data[DataTable_KEYS.Levels.Stage._Biotop][typeof(IntType)]).Value == Biotop).Select(pair => pair.Value.data[DataTable_KEYS.Levels.Stage._Stage][typeof(ResourceType)] as ResourceType).ToList();
 		}
 		else
 		{
-			losi = levels.Where(pair => ((IntType)pair.Value.data[DataTable_KEYS.Levels.Stage._Biotop][typeof(IntType)]).Value == Biotop).Select(pair => pair.Value.data[DataTable_KEYS.Levels.Stage._Stage][typeof(ResourceType)] as ResourceType).ToList();
+			stagePrefabs = levels.Where(pair => ((IntType)pair.Value.data[DataTable_KEYS.Levels.Stage._Biotop][typeof(IntType)]).Value == Biotop).Select(pair => pair.Value.data[DataTable_KEYS.Levels.Stage._Stage][typeof(ResourceType)] as ResourceType).ToList();
 		}
 		
-		// Throws if no level matches the filter, since losi is then empty.
-		int index = UnityEngine.Random.Range(0,losi.Count);
+		// Throws if no level matches the filter, since stagePrefabs is then empty.
+		int index = UnityEngine.Random.Range(0,stagePrefabs.Count);
 
-		runSave.SetData<ResourceType>(DataTable_KEYS.Game.TableName,DataTable_KEYS.Game.GameRunState.EntryName,DataTable_KEYS.Game.GameRunState._NextStage,losi[index]);
+		runSave.SetData<ResourceType>(DataTable_KEYS.Game.TableName,DataTable_KEYS.Game.GameRunState.EntryName,DataTable_KEYS.Game.GameRunState._NextStage,stagePrefabs[index]);
 		runSave.SetData<BoolType>(DataTable_KEYS.Game.TableName,DataTable_KEYS.Game.GameRunState.EntryName,DataTable_KEYS.Game.GameRunState._StageFinished,new BoolType(false));
 		// Both flags are saved together with the chosen level so a reload sees a prepared,
 		// unfinished stage.
