@@ -159,19 +159,19 @@ public abstract class KickAbility : PlayerAbility
 
         if (hitColliders.Length != 0)
         {
-            int ck = 0;
+            int ballCount = 0;
             for (int i = 0; i < hitColliders.Length; i++)
             {
                 if (hitColliders[i].gameObject.tag.Equals("Ball"))
                 {
                     Vector3 position = hitColliders[i].transform.position;
                     averageBallVector += position;
-                    ck++;
+                    ballCount++;
                 }
             }
-            if (ck > 0)
+            if (ballCount > 0)
             {
-                averageBallVector = averageBallVector / ck;
+                averageBallVector = averageBallVector / ballCount;
                 averageBallVector = averageBallVector - transform.position;
                 if (averageBallVector.y >= 0)
                 {
