@@ -39,11 +39,7 @@ public class BreakableTileManager : MonoBehaviour
     private void Update()
     {
         // A single remaining child means every tile is gone.
-        if (transform.childCount == 1 && !finished)
-        {
-            FinishedTask();
-            finished = true;
-        }
+        CheckFinished();
     }
 
     public void FinishedTask()
@@ -86,8 +82,8 @@ public class BreakableTileManager : MonoBehaviour
 
 
     /// <summary>
-    /// Calls FinishedTask only when Update has not already finished the task, since the finished
-    /// flag is checked here.
+    /// Finishes the task once, when only one child is left; Update polls it and a breaking tile
+    /// calls it.
     /// </summary>
     public void CheckFinished()
     {
