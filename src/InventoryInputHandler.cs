@@ -208,7 +208,7 @@ public class InventoryInputHandler : MonoBehaviour
 
         if(context.performed)
         {
-            if(canOpenInsertWindow && !selectedItem.IsEquipped)
+            if(canOpenInsertWindow && selectedItem != null && !selectedItem.IsEquipped)
             {
                 InsertWindow.instance.SetWindow(true);
                 ButtonSuggestionHandler.instance.ActivateInsert(false);
@@ -323,10 +323,11 @@ public class InventoryInputHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// itemOnMove is left unchanged, so a carried item's flag survives deselection.
+    /// A carried item is put back first, so no move is left without its item.
     /// </summary>
     public void DeselectAll()
     {
+        CancelMovement();
         selectedSlot = null;
         selectedItem = null;
         movingItem = null;

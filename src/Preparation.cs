@@ -65,6 +65,7 @@ public class Preparation : CharChip
         }
 
         dribbleCounterDic.Remove(ball);
+        percentageChance = 0;
     }
 
     //Removes Entries of the Dictionary when the player is not longer in the buff state (also called when player touches a wall)
@@ -76,6 +77,7 @@ public class Preparation : CharChip
         }
 
         dribbleCounterDic.Remove(ball);
+        percentageChance = 0;
     }
 
     //Tracks ball dribbes and sets Entries into Dictionary
@@ -120,7 +122,7 @@ public class Preparation : CharChip
     //Calculates the execution chance from the dribble count
     private float CalculateChance(Ball ball)
     {
-        // The chance is cached once it reaches 1 and is only cleared when the icon is turned off.
+        // The chance is cached once it reaches 1 and is cleared when a ball ends its preparation.
         if (percentageChance < 1)
         {
             // An executionChance of 20 with 3 stops gives 0.6; at 5 stops it reaches 1, a certain

@@ -28,6 +28,7 @@ public class SlopeWalkFalling : SlopeWalk
     {
         // Falling only when both the bottom ray and the extra ground ray miss; this is checked
         // before the branches so Move uses it in the same tick.
+        groundRay.UpdateRay();
         isFalling = !bottom.IsHit && !groundRay.IsHit;
 
         if (bottom.IsHit && right.IsHit)

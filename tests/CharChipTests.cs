@@ -192,13 +192,21 @@ public class CharChipTests : BallTest
         var (p, kick, stop) = Pl();
         E(0, 5);
         var ball = StageBall(-2);
-        var chip = Equip<Preparation>(p, "chance=100");
+        var other = B("", -2);
+        var chip = Equip<Preparation>(p, "chance=50");
         Frames();
-        stop.StartAbility();
-        stop.TriggerStay(ball.GetComponent<Collider2D>());
+        foreach (var stopped in new[] { ball, ball, other })
+        {
+            stop.StartAbility();
+            stop.TriggerStay(stopped.GetComponent<Collider2D>());
+            stop.EndAbility();
+        }
         Assert.Equal(0.625f, Get<SpriteRenderer>(chip, "targetIcon").size.y); // a sure redirect
         kick.TriggerStay(ball.GetComponent<Collider2D>());
         Assert.Equal(5f / 3f, ball.RBody.velocity.y / ball.RBody.velocity.x, 3); // from the player at the enemy
+        Random.InitState(2); // the next value is over 0.5
+        kick.TriggerStay(other.GetComponent<Collider2D>());
+        Assert.NotEqual(5f / 3f, other.RBody.velocity.y / other.RBody.velocity.x, 3); // one stop: its own half chance
     }
 
     [Fact]

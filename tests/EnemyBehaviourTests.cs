@@ -128,6 +128,17 @@ public class EnemyBehaviourTests : EnemyTest
     }
 
     [Fact]
+    public void WalkBugOnAPlatformOnlyItsGroundRaySeesDoesNotFall()
+    {
+        Wall(0, -0.5f, 20, 1, "LevelElements/OneWayPlatform");
+        var bug = Rays(Enemy<WalkBug>(new Vector2(0, 0.5f), ("moveRight", true)), true);
+        Set(bug, ("groundRay", Ray(bug)));
+
+        EngineHost.Frames(3);
+        Assert.Equal(-2f, Rb(bug).velocity.y, 3); // its walking gravity, not the fall's
+    }
+
+    [Fact]
     public void LizardTurnsChasesAndBites()
     {
         var player = Player(new Vector2(-3, 0.5f));

@@ -363,6 +363,23 @@ public class InventoryTests : InventorySceneTest
     }
 
     [Fact]
+    public void ACarriedBallOverAnEmptySlotOpensNoInsertWindowAndDeselectingPutsItBack()
+    {
+        NewRun();
+        string spare = NewItem(ItemEnum.Ball, "b_heavy");
+        OpenInventory();
+        var slot = Item(spare).InventorySlot;
+
+        Press(slot, Handler.MoveButton);
+        Press(BackPack.Slots[2], Handler.InsertButton); // the insert hint is shown for the carried ball
+        Assert.False(InsertWindow.instance.GetOpen());
+        Handler.DeselectAll();
+        Press(Handler.QuickMergeButton);
+        Assert.False(Handler.itemOnMove);
+        Assert.Same(slot, Item(spare).InventorySlot);
+    }
+
+    [Fact]
     public void RemovingABallDeletesItAndItsChipsButNeverTheLastBall()
     {
         NewRun();
